@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class CameraShake : MonoBehaviour
+{
+    public float   Intensity                   = 0.08f,
+                   Frequency                   = 0.04f,
+                   DurationFadeIn              = 0.1f,
+                   DurationFullIntensity       = 0.2f,
+                   DurationFadeOut             = 0.1f;
+
+    public void OnEnable()
+    {
+        Messenger<float, float, float, float, float>.BroadcastToAllListeners("CameraShake", ref Intensity, ref Frequency, ref DurationFadeIn, ref DurationFullIntensity, ref DurationFadeOut);
+    }
+}

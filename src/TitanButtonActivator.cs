@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class TitanButtonActivator : MonoBehaviour {
+
+	// Update is called once per frame
+	void Update() {
+        if( PlayerStateManager.Current.EpicWarMarks > 0 ) {
+            gameObject.SetActive(true);
+        } else {
+            gameObject.SetActive(false);
+        }
+	}
+}
