@@ -175,7 +175,7 @@ public class Attack : MonoBehaviour
       CurrentMobAnim.Blend("Hit", 1.0f, 0.1f);
     }
     GameObject TempDamageText = DamageText;
-    float CritChance = WeaponModifiers.CritChance + AchievementModifiers.CritChance + Spell.CritChanceBonus;
+    float CritChance = WeaponModifiers.CritChance + AchievementModifiers.CritChance + Spell.CritChanceBonus * 0.01f;
     float CritDamage = WeaponModifiers.CritDamageModifier + AchievementModifiers.CritDamageModifier;
     if (CritChance > 0 && CritDamage > 0 && CritChance > Random.Range(0.0f, 1.0f))
     {

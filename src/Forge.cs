@@ -27,6 +27,7 @@ public class Forge : MonoBehaviour
             UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just forged [#CD7F32]" + WeaponByID.Name + "[#FFFFFF]!  Damage from that weapon will now increase by 50%!", null, null);
 
             Messenger.BroadcastToAllListeners("ForgeStatusChanged");
+            Messenger.BroadcastToAllListeners("UpdateDPS");
         }
     }
 

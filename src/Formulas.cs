@@ -148,4 +148,11 @@ public class Formulas
     {
         return(c_BossTimerAmount);
     }
+
+    public static void GetMobScaleAndOffset(float scaleFactor, out Vector3 scale, out Vector3 offset)
+    {
+        float growth = 0.25f * scaleFactor;
+        scale = Vector3.one * (1.0f + growth);
+        offset = new Vector3(0, -growth / 2.0f, 0); //Lower the model by half its growth so its base stays put
+    }
 }

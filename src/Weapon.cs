@@ -65,7 +65,7 @@ public class Weapon : MonoBehaviour
 
 		int quads, decs;
 		GetQuadAndDecBonuses(level, out quads, out decs);
-		var power = (BaseDPS * level * DpsModifier * WeaponModifiers.AbilityDpsAll * Formulas.GetEpicWarMarkBonusDamage() * AchievementModifiers.DpsAll * Mathf.Pow(10, decs) * Mathf.Pow(4f, quads));
+		var power = (BaseDPS * level * DpsModifier * WeaponModifiers.AbilityDpsAll * Formulas.GetEpicWarMarkBonusDamage() * AchievementModifiers.DpsAll * Mathf.Pow(10, decs) * Mathf.Pow(4f, quads) * Mathf.Pow(1.5f, PlayerStateManager.Current.GetWeaponState(ID).TimesForged));
 		return DecimalX.Round(power, 0);
 	}
 	

@@ -589,6 +589,7 @@ public class WeaponDescription : MonoBehaviour
 			
 			//Forge status changed
 			Messenger.BroadcastToAllListeners("ForgeStatusChanged");
+			Messenger.BroadcastToAllListeners("UpdateDPS");
 		}
 	}
 	

@@ -13,6 +13,16 @@ public delegate void Callback<Type1, Type2, Type3>(ref Type1 Argument1,
                                                     ref Type2 Argument2,
                                                     ref Type3 Argument3);
 
+/// Callback delegate with four parameters.
+public delegate void Callback<Type1, Type2, Type3, Type4>(
+  ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3,
+  ref Type4 Argument4);
+
+/// Callback delegate with five parameters.
+public delegate void Callback<Type1, Type2, Type3, Type4, Type5>(
+  ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3,
+  ref Type4 Argument4, ref Type5 Argument5);
+
 /// Callback delegate with six parameters.
 public delegate void Callback<Type1, Type2, Type3, Type4, Type5, Type6>(
   ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3,

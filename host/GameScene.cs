@@ -1,0 +1,15 @@
+// The game scene, built in code by the parts in GameScene.Part1.cs and GameScene.Part2.cs.
+public static partial class GameScene {
+    // The level name that Startup.LoadScene loads.
+    public const string Name = "Epic-Dragon-Clicker";
+
+    public static void Build() {
+        global::Build.Clear();
+        Part1();
+        Part2();
+        Part3();
+        Part4();
+        Link1();
+        Link2();
+    }
+}
