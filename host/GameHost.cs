@@ -33,6 +33,10 @@ public static class GameHost {
             return Execute(line);
         } catch (FormatException) {
             return "bad command: " + line;
+        } catch (Exception e) {
+            // As the player does, a script's exception is logged and the game goes on.
+            Debug.LogError(e.ToString());
+            return "";
         }
     }
 
@@ -139,16 +143,7 @@ public static class GameHost {
 
     // Active in hierarchy and not inside a dismissed panel.
     public static bool Visible(GameObject go) {
-        if (go == null || !go.activeInHierarchy) {
-            return false;
-        }
-        for (Transform t = go.transform; t != null; t = t.parent) {
-            UIPanel panel = t.gameObject.GetComponent<UIPanel>();
-            if (panel != null && !panel.IsShown) {
-                return false;
-            }
-        }
-        return true;
+        return go != null && go.activeInHierarchy && !UIPanel.IsInDismissedPanel(go.transform);
     }
 
     // The pointer over the object, mapped back to the screen through the main camera.

@@ -5,9 +5,9 @@ public class TitanButtonActivator : MonoBehaviour {
 	// Update is called once per frame
 	void Update() {
         if( PlayerStateManager.Current.EpicWarMarks > 0 ) {
-            gameObject.SetActive(true);
+            Utilities.HideAllRecursively(gameObject,false);
         } else {
-            gameObject.SetActive(false);
+            Utilities.HideAllRecursively(gameObject,true);
         }
 	}
 }

@@ -33,11 +33,11 @@ public class UIButton : SpriteRoot
         }
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE)
         {
-            OnClick();
+            Click();
         }
     }
 
-    protected virtual void OnClick()
+    protected virtual void Click()
     {
         if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
         {
@@ -62,10 +62,10 @@ public class UIStateToggleBtn : UIButton
         stateNum = state;
     }
 
-    protected override void OnClick()
+    protected override void Click()
     {
         stateNum = (stateNum + 1) % Mathf.Max(1, stateCount);
-        base.OnClick();
+        base.Click();
     }
 }
 
@@ -75,9 +75,9 @@ public class UIBtnChangePanel : UIButton
     public UIPanelManager panelManager;
     public string panel = "";
 
-    protected override void OnClick()
+    protected override void Click()
     {
-        base.OnClick();
+        base.Click();
         if (panelManager != null && !string.IsNullOrEmpty(panel))
         {
             panelManager.BringIn(panel);

@@ -64,8 +64,8 @@ public class UIManager : MonoBehaviour
                 Vector3 half = new Vector3(button.width / 2, button.height / 2, 0f);
                 Vector3 low = cam.WorldToScreenPoint(button.transform.position - half);
                 Vector3 high = cam.WorldToScreenPoint(button.transform.position + half);
-                if (pointer.x >= Mathf.Min(low.x, high.x) && pointer.x <= Mathf.Max(low.x, high.x) &&
-                    pointer.y >= Mathf.Min(low.y, high.y) && pointer.y <= Mathf.Max(low.y, high.y))
+                if (pointer.x > Mathf.Min(low.x, high.x) && pointer.x < Mathf.Max(low.x, high.x) &&
+                    pointer.y > Mathf.Min(low.y, high.y) && pointer.y < Mathf.Max(low.y, high.y))
                 {
                     return true;
                 }
