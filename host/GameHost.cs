@@ -17,6 +17,7 @@ public static class GameHost {
         Build.Clear();
         Done = false;
         PlayerStateManager.Current = null;
+        Spell.ResetAllBonuses();
         Engine.RegisterLevel("Startup", Scenes.Startup);
         Engine.RegisterLevel(GameScene.Name, GameScene.Build);
         Engine.RegisterLevel("KeyCascadeDemo", Scenes.KeyCascadeDemo);
