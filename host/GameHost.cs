@@ -25,7 +25,9 @@ public static class GameHost {
         Directory.CreateDirectory(Application.persistentDataPath);
         UnityEngine.Random.seed = seed;
         Engine.LoadLevel(scene ?? "Startup");
-        Engine.Step(FrameTime);
+        // The player's start-up: the first second of play, in which the game scene loads and the
+        // first dragon arrives, so the first command finds the game ready.
+        Execute("wait 1");
     }
 
     // Runs one command line and returns what it prints ("" when nothing).

@@ -7,13 +7,12 @@ public static class Game {
     public static string Dir;
     public static StringWriter Log;
 
-    // Starts the host on SCENE with a fresh save folder (or the given one) and runs until the game scene stands.
+    // Starts the host on SCENE with a fresh save folder (or the given one).
     public static void Start(string scene = "Startup", string dir = null) {
         Dir = dir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Log = new StringWriter();
         Console.SetOut(Log);
         GameHost.Start(Dir, 0, scene);
-        GameHost.Run("wait 0.1");
     }
 
     // Runs the command lines and returns what they printed.

@@ -163,7 +163,7 @@ public class PanelTests : IDisposable {
     public void AchievementsUnlockAnnounceAndListProgress() {
         Game.Start();
         Game.Player.AllTimeStats.MaxLevel = 3;
-        Game.Run("click AchievementsButton", "repeat 3 click Dragon", "wait 4");
+        Game.Run("click AchievementsButton", "repeat 3 click Dragon", "wait 3");
         Assert.Null(Game.Text("AnnounceText"));
         Assert.Equal(10, Texts("AchievementName").Length);
         Assert.Contains("AchievementProgress: 0/10", Row("Tapper"));
