@@ -19,7 +19,8 @@ public static class GameHost {
         PlayerStateManager.Current = null;
         Spell.ResetAllBonuses();
         Engine.RegisterLevel("Startup", Scenes.Startup);
-        Engine.RegisterLevel(GameScene.Name, GameScene.Build);
+        // The game scene: the level that Startup.LoadScene names.
+        Engine.RegisterLevel(null, GameScene.Build);
         Engine.RegisterLevel("KeyCascadeDemo", Scenes.KeyCascadeDemo);
         Application.persistentDataPath = Path.GetFullPath(dataDir ?? "save");
         Directory.CreateDirectory(Application.persistentDataPath);

@@ -1,8 +1,5 @@
 // The game scene, built in code by the parts in GameScene.Part1.cs and GameScene.Part2.cs.
 public static partial class GameScene {
-    // The level name that Startup.LoadScene loads.
-    public const string Name = "Epic-Dragon-Clicker";
-
     public static void Build() {
         global::Build.Clear();
         Part1();

@@ -47,7 +47,6 @@ public static class Engine {
     internal static int frame;
 
     public static bool BuildingScene { get; private set; }
-    public static string LoadedLevelName { get; private set; }
 
     // Every live GameObject in creation order, inactive ones included.
     public static IEnumerable<GameObject> Objects {
@@ -64,14 +63,15 @@ public static class Engine {
 
     // ---- Levels and the frame loop ----
 
-    public static void RegisterLevel(string name, Action builder) { levels[name] = builder; }
+    // A builder registered without a name builds every level that has no builder of its own.
+    public static void RegisterLevel(string name, Action builder) { levels[name ?? ""] = builder; }
 
     internal static void QueueLevel(string name) { queuedLevel = name; }
 
     // Destroys every object that is not kept, builds the level, then wakes the new objects in creation order.
     public static void LoadLevel(string name) {
         Action builder;
-        if (!levels.TryGetValue(name, out builder)) {
+        if (!levels.TryGetValue(name, out builder) && !levels.TryGetValue("", out builder)) {
             Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been registered.");
             return;
         }
@@ -80,7 +80,6 @@ public static class Engine {
                 DestroyGameObject(go);
             }
         }
-        LoadedLevelName = name;
         BuildingScene = true;
         try {
             builder();
@@ -159,7 +158,6 @@ public static class Engine {
         clock = 0;
         frame = 0;
         BuildingScene = false;
-        LoadedLevelName = "";
         Time.time = 0;
         Time.deltaTime = 0;
         Input.Clear();
