@@ -36,7 +36,7 @@ public class PlayTests {
     // ---- Jobs ----
 
     [Fact]
-    public void ANewGameOpensOnTheFirstDragonAndASavedOneWhereItWasLeft() {
+    public void ANewGameOpensOnTheFirstDragon() {
         StartGame();
         string[] name = Game.Text("DragonName").Split(new[] { ", " }, StringSplitOptions.None);
         Assert.Contains(name[0], new[] { "Grubwing", "Mossback" });
@@ -44,22 +44,6 @@ public class PlayTests {
         Assert.Equal("10", Game.Text("MobHP"));
         Assert.Equal("Defeat 12 more!", Game.Text("KillsNeeded"));
         Assert.Equal("0", Game.Text("Gold"));
-
-        Game.Run("repeat 10 click Dragon", "wait 6");
-        Game.Player.UnlockLevel(3, 12);
-        int level = 3;
-        bool transition = false;
-        Messenger<int, bool>.BroadcastToAllListeners("PreSetMap", ref level, ref transition);
-        AddGold(40);
-        string gold = Game.Text("Gold");
-        Game.Run("quit");
-
-        Game.Start(dir: Game.Dir);
-        Game.Run("wait 1");
-        Assert.EndsWith(", Lvl 3", Game.Text("DragonName"));
-        Assert.Equal("Defeat 12 more!", Game.Text("KillsNeeded"));
-        Assert.Equal(gold, Game.Text("Gold"));
-        Assert.Equal(1, Game.Player.SessionStats.Kills);
     }
 
     [Fact]

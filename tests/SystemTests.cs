@@ -71,7 +71,7 @@ public class SystemTests {
         }
     }
 
-    // Job 18 and load at start: a game played, quit and started again is where it was left.
+    // Jobs 1 and 18, load at start: a game played, quit and started again is where it was left.
     [Fact]
     public void AGameQuitAndStartedAgainIsWhereItWasLeft() {
         Game.Start();
