@@ -14,7 +14,6 @@ public static class GameHost {
 
     public static void Start(string dataDir, int seed, string scene) {
         Engine.Reset();
-        Build.Clear();
         Done = false;
         PlayerStateManager.Current = null;
         Spell.ResetAllBonuses();
@@ -132,7 +131,7 @@ public static class GameHost {
     static string OnObject(string[] words, int countAt, Action<GameObject> action) {
         string name = Arg(words, 1);
         int n = countAt < words.Length ? int.Parse(words[countAt]) : 1;
-        foreach (GameObject go in new List<GameObject>(Engine.Objects)) {
+        foreach (GameObject go in Engine.Objects) {
             if (Named(go, name) && Visible(go) && --n == 0) {
                 action(go);
                 return "";
@@ -147,7 +146,7 @@ public static class GameHost {
 
     // Active in hierarchy and not inside a dismissed panel.
     public static bool Visible(GameObject go) {
-        return go != null && go.activeInHierarchy && !UIPanel.IsInDismissedPanel(go.transform);
+        return go != null && UIPanel.InView(go);
     }
 
     // The pointer over the object, mapped back to the screen through the main camera.

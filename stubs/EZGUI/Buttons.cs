@@ -46,10 +46,9 @@ public class UIButton : SpriteRoot
     }
 }
 
-// A button that steps through its states, wrapping after the last one.
+// A button of two states: a click moves to the other one.
 public class UIStateToggleBtn : UIButton
 {
-    public int stateCount = 2;
     [SerializeField] private int stateNum;
 
     public int StateNum
@@ -64,7 +63,7 @@ public class UIStateToggleBtn : UIButton
 
     protected override void Click()
     {
-        stateNum = (stateNum + 1) % Mathf.Max(1, stateCount);
+        stateNum = (stateNum + 1) % 2;
         base.Click();
     }
 }

@@ -67,18 +67,18 @@ public class UIPanel : MonoBehaviour
         StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
     }
 
-    // Whether the object, or one of its parents, holds a dismissed panel.
-    public static bool IsInDismissedPanel(Transform t)
+    // Whether the object is active in hierarchy and neither it nor a parent holds a dismissed panel.
+    public static bool InView(GameObject go)
     {
-        for (; t != null; t = t.parent)
+        for (Transform t = go.transform; t != null; t = t.parent)
         {
             UIPanel panel = t.GetComponent<UIPanel>();
             if (panel != null && !panel.shown)
             {
-                return true;
+                return false;
             }
         }
-        return false;
+        return go.activeInHierarchy;
     }
 }
 

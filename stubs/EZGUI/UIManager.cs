@@ -50,7 +50,7 @@ public class UIManager : MonoBehaviour
         Vector3 pointer = Input.mousePosition;
         foreach (GameObject go in Engine.Objects)
         {
-            if (!go.activeInHierarchy || UIPanel.IsInDismissedPanel(go.transform))
+            if (!UIPanel.InView(go))
             {
                 continue;
             }

@@ -8,14 +8,12 @@ using System.Reflection;
 
 namespace UnityEngine {
 
-public class YieldInstruction {}
-
-public sealed class WaitForSeconds : YieldInstruction {
+public sealed class WaitForSeconds {
     internal readonly float seconds;
     public WaitForSeconds(float seconds) { this.seconds = seconds; }
 }
 
-public sealed class Coroutine : YieldInstruction {
+public sealed class Coroutine {
     internal MonoBehaviour owner;
     internal IEnumerator routine;
     internal string methodName;
@@ -46,7 +44,7 @@ public static class Engine {
     internal static double clock;
     internal static int frame;
 
-    public static bool BuildingScene { get; private set; }
+    private static bool buildingScene;
 
     // Every live GameObject in creation order, inactive ones included.
     public static IEnumerable<GameObject> Objects {
@@ -80,11 +78,11 @@ public static class Engine {
                 DestroyGameObject(go);
             }
         }
-        BuildingScene = true;
+        buildingScene = true;
         try {
             builder();
         } finally {
-            BuildingScene = false;
+            buildingScene = false;
         }
         for (int i = 0; i < objects.Count; i++) {
             WakeObject(objects[i]);
@@ -157,7 +155,7 @@ public static class Engine {
         suspended = 0;
         clock = 0;
         frame = 0;
-        BuildingScene = false;
+        buildingScene = false;
         Time.time = 0;
         Time.deltaTime = 0;
         Input.Clear();
@@ -185,7 +183,7 @@ public static class Engine {
 
     // ---- Lifecycle ----
 
-    private static bool CanWake { get { return !BuildingScene && suspended == 0; } }
+    private static bool CanWake { get { return !buildingScene && suspended == 0; } }
 
     // Brings a behaviour's calls up to date with its state: Awake once it is first active in
     // hierarchy, then OnEnable or OnDisable as it goes live or stops being live.
@@ -236,7 +234,7 @@ public static class Engine {
 
     internal static Component AddComponent(GameObject go, Type type) {
         foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true)) {
-            foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 }) {
+            foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1 }) {
                 if (needed != null && !needed.IsAbstract && go.GetComponent(needed) == null) {
                     AddComponent(go, needed);
                 }
@@ -528,13 +526,13 @@ public static class Engine {
         return Call(b, name, value);
     }
 
-    internal static void Send(GameObject go, string name, object value, SendMessageOptions options, bool children) {
-        if (!SendTo(go, name, value, children) && options == SendMessageOptions.RequireReceiver) {
+    internal static void Send(GameObject go, string name, SendMessageOptions options, bool children) {
+        if (!SendTo(go, name, children) && options == SendMessageOptions.RequireReceiver) {
             Debug.LogError("SendMessage " + name + " has no receiver!");
         }
     }
 
-    private static bool SendTo(GameObject go, string name, object value, bool children) {
+    private static bool SendTo(GameObject go, string name, bool children) {
         bool received = false;
         if (go.destroyed || !go.activeInHierarchy) {
             return false;
@@ -543,7 +541,7 @@ public static class Engine {
             MonoBehaviour b = c as MonoBehaviour;
             if ((object)b != null && !b.destroyed && HasMethod(b, name)) {
                 received = true;
-                IEnumerator routine = Call(b, name, value) as IEnumerator;
+                IEnumerator routine = Call(b, name, null) as IEnumerator;
                 if (routine != null) {
                     StartCoroutine(b, routine, null);
                 }
@@ -551,7 +549,7 @@ public static class Engine {
         }
         if (children) {
             foreach (Transform child in go.transform.children.ToArray()) {
-                received |= SendTo(child.owner, name, value, true);
+                received |= SendTo(child.owner, name, true);
             }
         }
         return received;

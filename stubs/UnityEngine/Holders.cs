@@ -21,7 +21,7 @@ public sealed class HideInInspector : Attribute {}
 
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 public sealed class RequireComponent : Attribute {
-    public Type m_Type0, m_Type1, m_Type2;
+    public Type m_Type0, m_Type1;
     public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
 }
@@ -70,14 +70,9 @@ public struct Ray {
 
     public Vector3 origin { get { return rayOrigin; } }
     public Vector3 direction { get { return rayDirection; } }
-    public Vector3 GetPoint(float distance) { return rayOrigin + rayDirection * distance; }
 }
 
-public struct RaycastHit {
-    public Vector3 point;
-    public float distance;
-    public Collider collider;
-}
+public struct RaycastHit {}
 
 public abstract class Collider : Component {
     public bool enabled = true;
@@ -85,26 +80,19 @@ public abstract class Collider : Component {
     public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
         hitInfo = default(RaycastHit);
         float hit;
-        if (!enabled || !gameObject.activeInHierarchy || !Intersect(ray, out hit) || hit > distance) {
-            return false;
-        }
-        hitInfo.point = ray.GetPoint(hit);
-        hitInfo.distance = hit;
-        hitInfo.collider = this;
-        return true;
+        return enabled && gameObject.activeInHierarchy && Intersect(ray, out hit) && hit <= distance;
     }
 
     internal abstract bool Intersect(Ray ray, out float distance);
 }
 
 public class BoxCollider : Collider {
-    public Vector3 center;
     public Vector3 size = Vector3.one;
 
     // Slab test against the box, which is scaled but not turned.
     internal override bool Intersect(Ray ray, out float distance) {
         Vector3 scale = transform.lossyScale;
-        Vector3 mid = transform.position + Vector3.Scale(center, scale);
+        Vector3 mid = transform.position;
         float[] o = { ray.origin.x, ray.origin.y, ray.origin.z };
         float[] d = { ray.direction.x, ray.direction.y, ray.direction.z };
         float[] c = { mid.x, mid.y, mid.z };
@@ -127,17 +115,8 @@ public class BoxCollider : Collider {
     }
 }
 
-public class Shader : Object {
-    public static Shader Find(string name) { return new Shader { name = name }; }
-}
-
 public class Material : Object {
     private Dictionary<string, float> floats = new Dictionary<string, float>();
-
-    public Shader shader;
-
-    public Material() {}
-    public Material(Shader shader) { this.shader = shader; }
 
     public Color color = Color.white;
     public Vector2 mainTextureScale = new Vector2(1, 1);

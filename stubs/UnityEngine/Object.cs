@@ -34,7 +34,6 @@ public class Object {
     public static void Destroy(Object obj) { Destroy(obj, 0f); }
     public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
     public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-    public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
     public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
     // The components (or game objects) of that type on objects active in hierarchy.
@@ -76,7 +75,6 @@ public sealed class GameObject : Object {
 
     public string tag = "Untagged";
 
-    public GameObject() : this("New Game Object") {}
     public GameObject(string name) {
         this.name = name;
         tr = new Transform();
@@ -123,7 +121,6 @@ public sealed class GameObject : Object {
         List<T> found = Collect<T>(true, false);
         return found.Count > 0 ? found[0] : default(T);
     }
-    public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
     public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive).ToArray(); }
 
     // This object's components of type T, then (depth first) its children's; inactive ones only when asked.
@@ -148,24 +145,10 @@ public sealed class GameObject : Object {
         }
     }
 
-    public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-    public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-    public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-    public void SendMessage(string methodName, object value, SendMessageOptions options) {
-        Engine.Send(this, methodName, value, options, false);
-    }
-    public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-    public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-    public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-    public void BroadcastMessage(string methodName, object value, SendMessageOptions options) {
-        Engine.Send(this, methodName, value, options, true);
-    }
+    public void SendMessage(string methodName) { Engine.Send(this, methodName, SendMessageOptions.RequireReceiver, false); }
+    public void BroadcastMessage(string methodName, SendMessageOptions options) { Engine.Send(this, methodName, options, true); }
 
-    public Animation animation { get { return GetComponent<Animation>(); } }
     public Renderer renderer { get { return GetComponent<Renderer>(); } }
-    public Collider collider { get { return GetComponent<Collider>(); } }
-    public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-    public Camera camera { get { return GetComponent<Camera>(); } }
 }
 
 public class Component : Object {
@@ -177,29 +160,18 @@ public class Component : Object {
         get { return (object)owner == null ? base.name : owner.name; }
         set { if ((object)owner == null) base.name = value; else owner.name = value; }
     }
-    public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
     public T GetComponent<T>() { return owner.GetComponent<T>(); }
     public Component GetComponent(Type type) { return owner.GetComponent(type); }
-    public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-    public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
     public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
     public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 
     public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-    public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-    public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-    public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-    public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-    public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
-    public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
-    public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { owner.BroadcastMessage(methodName, value, options); }
 
     public Animation animation { get { return GetComponent<Animation>(); } }
     public Renderer renderer { get { return GetComponent<Renderer>(); } }
     public Collider collider { get { return GetComponent<Collider>(); } }
     public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-    public Camera camera { get { return GetComponent<Camera>(); } }
 }
 
 public class Behaviour : Component {

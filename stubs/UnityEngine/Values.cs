@@ -58,7 +58,7 @@ public struct Quaternion {
 
     public static Quaternion AngleAxis(float angle, Vector3 axis) {
         Vector3 n = axis.normalized;
-        double half = angle * Mathf.Deg2Rad / 2;
+        double half = angle * Math.PI / 360;
         float s = (float)Math.Sin(half);
         return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
     }
@@ -116,9 +116,7 @@ public struct Color {
 }
 
 public static class Mathf {
-    public const float PI = (float)Math.PI;
     public const float Infinity = float.PositiveInfinity;
-    public const float Deg2Rad = PI / 180f;
 
     public static float Min(float a, float b) { return a < b ? a : b; }
     public static int Min(int a, int b) { return a < b ? a : b; }
@@ -137,12 +135,10 @@ public static class Mathf {
 
 public static class Random {
     private static System.Random generator = new System.Random();
-    private static int seedValue;
 
     // Setting the seed restarts the sequence, so a run with the same seed draws the same numbers.
     public static int seed {
-        get { return seedValue; }
-        set { seedValue = value; generator = new System.Random(value); }
+        set { generator = new System.Random(value); }
     }
 
     // The upper bound is excluded; an empty range gives min.
