@@ -13,13 +13,12 @@ public static class MessengerInternal {
 	
 	public static Dictionary<GameObject, GameObjectEvents> s_EventRegistry = new Dictionary<GameObject, GameObjectEvents>();
 	
-	public static void OnListenerAdding( KeyValuePair<GameObject, int> Key, Delegate Handler ){
+	public static void OnListenerAdding( KeyValuePair<GameObject, int> Key, Delegate Handler, string EventName ){
 		GameObjectEvents Events;
 		Delegate del = null;
 		if( s_EventRegistry.TryGetValue( Key.Key, out Events ) ){
-			// The key carries only the name's hash, so the message names the event by it.
 			if( Events.map.TryGetValue( Key.Value, out del ) && del.GetType() != Handler.GetType() ){
-				throw new Exception( string.Format ( "Adding a listener for event {0} on {1} with signature {2}, but its listeners have signature {3}.", Key.Value, Key.Key.name, Handler.GetType(), del.GetType() ) );
+				throw new Exception( string.Format ( "Adding a listener for event {0} on {1} with signature {2}, but its listeners have signature {3}.", EventName, Key.Key.name, Handler.GetType(), del.GetType() ) );
 			}
 		}
 		else{

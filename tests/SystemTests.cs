@@ -367,7 +367,8 @@ public class SystemTests {
             string text = "";
             Exception error = Assert.Throws<Exception>(() => Messenger<string>.Broadcast(root, "TestCount", ref text));
             Assert.Contains("TestCount", error.Message);
-            Assert.ThrowsAny<Exception>(() => Messenger<string>.AddListener(other, "TestCount", (ref string s) => { }));
+            error = Assert.Throws<Exception>(() => Messenger<string>.AddListener(other, "TestCount", (ref string s) => { }));
+            Assert.Contains("TestCount", error.Message);
         } finally {
             foreach (GameObject go in new[] { root, grandchild, other }) {
                 Messenger<int>.RemoveListener(go, "TestCount", count);
