@@ -59,12 +59,4 @@ public static class Build {
     public static UIButton Button(string name, GameObject parent, MonoBehaviour script, string method) {
         return Button<UIButton>(name, parent, script, method);
     }
-
-    // Blank art: an object with no picture, a renderer where the code looks for one and an animation.
-    public static GameObject Model(string name, GameObject parent = null) {
-        GameObject go = Obj(name, parent);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<Animation>();
-        return go;
-    }
 }

@@ -289,11 +289,10 @@ public static partial class GameScene {
         return description;
     }
 
-    // A pooled text that goes back to its pool after a second.
-    static GameObject TextPrefab(string name) {
-        GameObject text = B.Prefab(name);
-        text.AddComponent<SpriteText>();
-        text.AddComponent<DestroyAfterTime>();
+    // A text prefab that goes (back to its pool, when pooled) after a while.
+    static GameObject TextPrefab(string name, float destroyTime = 1f) {
+        GameObject text = B.Text(name, B.Prefabs).gameObject;
+        text.AddComponent<DestroyAfterTime>().destroyTime = destroyTime;
         return text;
     }
 

@@ -10,8 +10,8 @@ public static partial class GameScene {
     // Part 2: "UIHelper" (announce texts, the dialog) and "AchievementList".
     static void Part2() {
         UIHelper helper = B.Add<UIHelper>("UIHelper");
-        helper.m_AnnounceText = FadingText("AnnounceText");
-        helper.m_EnterLevelText = FadingText("EnterLevelText");
+        helper.m_AnnounceText = TextPrefab("AnnounceText", 3f);
+        helper.m_EnterLevelText = TextPrefab("EnterLevelText", 3f);
 
         YesNoDialog dialog = B.Prefab("Dialog").AddComponent<YesNoDialog>();
         dialog.gameObject.AddComponent<UIPanel>();
@@ -62,13 +62,6 @@ public static partial class GameScene {
         row.IconPlaceholder = B.Add<PackedSprite>("AchievementIcon", row.gameObject);
         row.DisabledState = B.Add<PackedSprite>("AchievementLocked", row.gameObject);
         list.m_ItemTemplate = row;
-    }
-
-    // A text prefab that removes itself after a while.
-    static GameObject FadingText(string name) {
-        GameObject text = B.Text(name, B.Prefabs).gameObject;
-        text.AddComponent<DestroyAfterTime>().destroyTime = 3f;
-        return text;
     }
 
     // A panel with its script, the button that toggles it and its hotkey.
