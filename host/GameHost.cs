@@ -95,21 +95,21 @@ public static class GameHost {
                 Input.mousePosition = new Vector3(x, y, 0);
                 output = "";
             } else {
-                output = OnObject(words, 2, PointAt);
+                output = OnObject(words, 2, true, PointAt);
             }
             break;
         case "click":
-            output = OnObject(words, 2, go => { PointAt(go); Press(go); Release(go); });
+            output = OnObject(words, 2, true, go => { PointAt(go); Press(go); Release(go); });
             break;
         case "press":
-            output = OnObject(words, 2, go => { PointAt(go); Press(go); });
+            output = OnObject(words, 2, true, go => { PointAt(go); Press(go); });
             break;
         case "release":
-            output = OnObject(words, 2, go => Release(go));
+            output = OnObject(words, 2, false, go => Release(go));
             break;
         case "send":
             string method = Arg(words, 2);
-            output = OnObject(words, 3, go => go.SendMessage(method));
+            output = OnObject(words, 3, false, go => go.SendMessage(method));
             break;
         default:
             return "unknown command: " + words[0];
@@ -127,17 +127,24 @@ public static class GameHost {
         return words[index];
     }
 
-    // Runs the action on the object named by words[1], the N-th (words[countAt], default 1) visible one.
-    static string OnObject(string[] words, int countAt, Action<GameObject> action) {
+    // Runs the action on the object named by words[1], the N-th (words[countAt], default 1) visible
+    // one; for a tap, also tappable.
+    static string OnObject(string[] words, int countAt, bool tap, Action<GameObject> action) {
         string name = Arg(words, 1);
         int n = countAt < words.Length ? int.Parse(words[countAt]) : 1;
         foreach (GameObject go in Engine.Objects) {
-            if (Named(go, name) && Visible(go) && --n == 0) {
+            if (Named(go, name) && Visible(go) && (!tap || Tappable(go)) && --n == 0) {
                 action(go);
                 return "";
             }
         }
         return "no " + name;
+    }
+
+    // A player can't tap an object whose collider the game turned off to hide it.
+    static bool Tappable(GameObject go) {
+        Collider collider = go.GetComponent<Collider>();
+        return collider == null || collider.enabled;
     }
 
     static bool Named(GameObject go, string name) {

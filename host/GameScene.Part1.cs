@@ -296,7 +296,8 @@ public static partial class GameScene {
         return text;
     }
 
-    // A pooled hit effect: a trail, particles and an animation that plays by itself.
+    // A pooled hit effect: a trail, particles and an animation that plays by itself; Attack returns
+    // it to the pool.
     static GameObject Effect(string name) {
         GameObject effect = B.Prefab(name);
         effect.AddComponent<TrailRenderer>();
@@ -306,7 +307,6 @@ public static partial class GameScene {
         anim.clip = new AnimationClip();
         anim.clip.name = name;
         anim.playAutomatically = true;
-        effect.AddComponent<DestroyAfterTime>();
         return effect;
     }
 }

@@ -116,6 +116,7 @@ public static partial class GameScene {
         B.Button("BeastiaryClose", beastiary.gameObject, beastiary, "DismissIfVisible");
         BeastiaryLore lore = B.Add<BeastiaryLore>("BeastiaryLore", beastPanels.gameObject);
         lore.gameObject.AddComponent<UIPanel>();
+        lore.PanelManager = beastPanels;
         GameObject loreList = B.Add<UIScrollList>("LoreScrollList", lore.gameObject).gameObject;
         lore.LoreContainer = B.Add<UIListItemContainer>("LoreContainer", loreList);
         lore.DragonLoreName = B.Text("LoreName", lore.gameObject);
@@ -174,11 +175,14 @@ public static partial class GameScene {
         tablet.DisabledMinibossGems = gems[4].ToArray();
         tablet.DisabledBossGems = gems[5].ToArray();
 
+        // The buttons that the game hides have colliders, which hiding turns off.
         Forge forge = B.Add<Forge>("Forge");
+        forge.gameObject.AddComponent<BoxCollider>();
         B.Text("ForgeLabel", forge.gameObject, "Forge!");
 
         GameObject chronoshift = B.Add<TitanButtonListener>("ChronoshiftButton").gameObject;
         chronoshift.AddComponent<UIButton>().methodToInvoke = "OnToggle";
+        chronoshift.AddComponent<BoxCollider>();
         B.Text("ChronoshiftLabel", chronoshift, "Chronoshift");
         B.Text("WarMarkBadge", chronoshift, "!").gameObject.AddComponent<TitanButtonActivator>();
 

@@ -6,9 +6,10 @@ public static class Scenes {
         Build.Clear();
         GameObject managers = Build.Obj("Managers");
         managers.AddComponent<MakeSingleton>();
+        // Before PlayerStateManager, so that on "Ascend" Metrics reports the run before it is reset.
+        managers.AddComponent<Metrics>();
         managers.AddComponent<PlayerStateManager>();
         managers.AddComponent<SocialInterface>().m_LoggingEnabled = true;
-        managers.AddComponent<Metrics>();
         Build.Add<GameObjectPoolManagerComponent>("Pools");
         // No readyUI: the game scene loads as soon as the player state is ready.
         Build.Add<Startup>("Startup");

@@ -10,14 +10,7 @@ public class MapButton : MonoBehaviour
     public void SetLevel(int level)
     {
         Level = level;
-        if (null == LevelText)
-        {
-            LevelText = Utilities.GetComponentInChildren<SpriteText>(gameObject, true);
-        }
-        if (null != LevelText)
-        {
-            LevelText.Text = level.ToString();
-        }
+        LevelText.Text = level.ToString();
     }
 
     public void OnClick()

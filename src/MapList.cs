@@ -36,10 +36,6 @@ public class MapList : MonoBehaviour
 
     public void onSetMap(ref int level)
     {
-        if (null == Maps || Maps.Length == 0)
-        {
-            return;
-        }
         int World = (level - 1) / LevelsPerMap;
         Current = Maps[World % Maps.Length];
         MobScaleFactor = World / Maps.Length;
@@ -57,10 +53,6 @@ public class MapList : MonoBehaviour
 
     public void onGetMob(ref int level, ref DragonInfo mob, ref MobType type)
     {
-        if (null == Maps || Maps.Length == 0)
-        {
-            return;
-        }
         MapInfo Map = Maps[((level - 1) / LevelsPerMap) % Maps.Length];
         type = GetMobType(level);
         if (type == MobType.BOSS)

@@ -12,7 +12,7 @@ public static class Messenger {
 		// Same hashed-name key as the generic classes, so a plain Callback and a typed callback
 		// under one name on one object map to the same key.
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	public static void RemoveListener( GameObject GameObject, string EventName, Callback Handler ){

@@ -18,7 +18,7 @@ public static class Messenger<Type1>{
 		// equal hash codes address the same entry; every add, remove and broadcast must hash the
 		// name the same way to meet.
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	/// <summary>
@@ -113,7 +113,7 @@ public static class Messenger<Type1>{
 public static class Messenger<Type1, Type2>{
 	public static void AddListener( GameObject GameObject, string EventName, Callback<Type1, Type2> Handler ){
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	public static void RemoveListener( GameObject GameObject, string EventName, Callback<Type1, Type2> Handler ){
@@ -176,7 +176,7 @@ public static class Messenger<Type1, Type2>{
 public static class Messenger<Type1, Type2, Type3>{
 	public static void AddListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3> Handler ){
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	public static void RemoveListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3> Handler ){
@@ -235,7 +235,7 @@ public static class Messenger<Type1, Type2, Type3>{
 public static class Messenger<Type1, Type2, Type3, Type4>{
 	public static void AddListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3, Type4> Handler ){
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	public static void RemoveListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3, Type4> Handler ){
@@ -294,7 +294,7 @@ public static class Messenger<Type1, Type2, Type3, Type4>{
 public static class Messenger<Type1, Type2, Type3, Type4, Type5>{
 	public static void AddListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3, Type4, Type5> Handler ){
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	public static void RemoveListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3, Type4, Type5> Handler ){
@@ -353,7 +353,7 @@ public static class Messenger<Type1, Type2, Type3, Type4, Type5>{
 public static class Messenger<Type1, Type2, Type3, Type4, Type5, Type6>{
 	public static void AddListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3, Type4, Type5, Type6> Handler ){
 		var Key = new KeyValuePair<GameObject, int>( GameObject, EventName.GetHashCode() );
-		MessengerInternal.OnListenerAdding ( Key, Handler, EventName );
+		MessengerInternal.OnListenerAdding ( Key, Handler );
 	}
 	
 	public static void RemoveListener( GameObject GameObject, string EventName, Callback<Type1, Type2, Type3, Type4, Type5, Type6> Handler ){

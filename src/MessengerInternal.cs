@@ -13,12 +13,12 @@ public static class MessengerInternal {
 	
 	public static Dictionary<GameObject, GameObjectEvents> s_EventRegistry = new Dictionary<GameObject, GameObjectEvents>();
 	
-	public static void OnListenerAdding( KeyValuePair<GameObject, int> Key, Delegate Handler, string EventName ){
+	public static void OnListenerAdding( KeyValuePair<GameObject, int> Key, Delegate Handler ){
 		GameObjectEvents Events;
 		Delegate del = null;
 		if( s_EventRegistry.TryGetValue( Key.Key, out Events ) ){
 			if( Events.map.TryGetValue( Key.Value, out del ) && del.GetType() != Handler.GetType() ){
-				throw new Exception( string.Format ( "Adding a listener for event {0} on {1} with signature {2}, but its listeners have signature {3}.", EventName, Key.Key.name, Handler.GetType(), del.GetType() ) );
+				throw new Exception( string.Format ( "Adding a listener on {0} with signature {1}, but its listeners have signature {2}.", Key.Key.name, Handler.GetType(), del.GetType() ) );
 			}
 		}
 		else{

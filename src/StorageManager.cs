@@ -50,18 +50,7 @@ public static class StorageManager
 
     public static bool Exists(string fileName, string folder = null, bool logErrors = true)
     {
-        try
-        {
-            return File.Exists(GetPath(fileName, folder));
-        }
-        catch (Exception e)
-        {
-            if (logErrors)
-            {
-                Debug.LogError("Failed to look for " + fileName + ": " + e.Message);
-            }
-            return false;
-        }
+        return File.Exists(GetPath(fileName, folder));
     }
 
     public static bool TryLoadJson<T>(string fileName, out T data, string folder = null, bool logErrors = true)
@@ -89,7 +78,6 @@ public static class StorageManager
             {
                 Debug.LogError("Failed to load " + fileName + ": " + e.Message);
             }
-            data = default(T);
             return false;
         }
     }

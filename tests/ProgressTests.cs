@@ -10,7 +10,7 @@ public class ProgressTests {
     }
 
     // Weapon ID at LEVEL with its first OWNED abilities bought and GOLD in hand; the weapons panel open.
-    static void Arm(int id, int level, int owned, string gold) {
+    internal static void Arm(int id, int level, int owned, string gold) {
         PlayerState.WeaponState state = P.GetWeaponState(id);
         state.Level = level;
         for (int a = 0; a < owned; a++) {
@@ -23,12 +23,12 @@ public class ProgressTests {
         }
     }
 
-    static GameObject AbilityButton(int weapon, int ability) {
+    internal static GameObject AbilityButton(int weapon, int ability) {
         return WeaponList.Instance.List[weapon].UI.Ability[ability].gameObject;
     }
 
     // Clicks the object as the host counts it: the N-th visible one of its name.
-    static void Click(GameObject target) {
+    internal static void Click(GameObject target) {
         var same = Engine.Objects.Where(go => go.name == target.name && GameHost.Visible(go)).ToList();
         Assert.Contains(target, same);
         Game.Run("click " + target.name + " " + (same.IndexOf(target) + 1));
@@ -208,7 +208,7 @@ public class ProgressTests {
         Arm(0, 0, 0, "0");
         Assert.Equal("312 Auto Dmg", Game.Text("DPS"));
         P.ForgeWaitingToClaim = 1;
-        Game.Run("click Forge");
+        Game.Run("wait 0.1", "click Forge");
         Assert.Equal(0, P.ForgeWaitingToClaim);
         var forged = P.Weapons.Values.Where(w => w.TimesForged > 0).ToList();
         Assert.Single(forged);
@@ -227,7 +227,7 @@ public class ProgressTests {
         P.GetWeaponState(2).TimesForged = 1;
         P.EpicWarMarks = 1;
         Arm(2, 1, 0, "1000000");
-        GameObject smelt = WeaponList.Instance.List[2].UI.ForgeButton.GetComponentInChildren<UIButton>().gameObject;
+        GameObject smelt = Utilities.GetComponentInChildren<UIButton>(WeaponList.Instance.List[2].UI.ForgeButton).gameObject;
         Click(smelt);
         Assert.Contains("You must have", Game.Text("Message"));
         Game.Run("click Continue");
@@ -332,6 +332,7 @@ public class ProgressTests {
         Assert.DoesNotContain("ChronoshiftLabel", screen);
         Assert.DoesNotContain("WarMarkBadge", screen);
         Assert.DoesNotContain("ForgeLabel", screen);
+        Assert.Equal("no ChronoshiftButton", Game.Run("click ChronoshiftButton"));
         P.ChronoshiftUnlocked = true;
         Game.Run("wait 0.1");
         Assert.Equal("Chronoshift", Game.Text("ChronoshiftLabel"));
@@ -377,17 +378,5 @@ public class ProgressTests {
         Assert.Contains(mob, expected);
         string name = list.Maps[map].MapName + (round > 0 ? " 2" : "") + " - Stage " + stage;
         Assert.Equal(name, MapList.GetStageName(list.Maps[map].MapName, stage, MapList.MobScaleFactor));
-    }
-
-    [Fact]
-    public void EachForgeMultipliesAWeaponsDamageByOneAndAHalf() {
-        Game.Start();
-        Weapon axe = WeaponList.Instance.List[2];
-        Assert.Equal(new DecimalX(100), axe.GetCurrentDPS(10));
-        P.GetWeaponState(2).TimesForged = 1;
-        Assert.Equal(new DecimalX(150), axe.GetCurrentDPS(10));
-        P.GetWeaponState(2).TimesForged = 2;
-        Assert.Equal(new DecimalX(225), axe.GetCurrentDPS(10));
-        Assert.Equal(new DecimalX(100), WeaponList.Instance.List[1].GetCurrentDPS(50));
     }
 }

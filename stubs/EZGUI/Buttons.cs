@@ -5,7 +5,7 @@ using UnityEngine;
 
 public struct POINTER_INFO
 {
-    public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+    public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, RELEASE_OFF, DRAG }
 
     public INPUT_EVENT evt;
 }
@@ -50,11 +50,6 @@ public class UIButton : SpriteRoot
 public class UIStateToggleBtn : UIButton
 {
     [SerializeField] private int stateNum;
-
-    public int StateNum
-    {
-        get { return stateNum; }
-    }
 
     public void SetToggleState(int state)
     {

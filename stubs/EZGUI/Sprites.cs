@@ -1,6 +1,5 @@
 // Stand-in for the EZGUI interface kit's sprites and texts (nothing drawn): they only record their
 // size, colour and text. Each needs a MeshRenderer, so disabling that renderer hides them.
-using System.Text.RegularExpressions;
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]
@@ -21,7 +20,7 @@ public class PackedSprite : SpriteRoot
 {
 }
 
-// A text whose lines are each characterSize high; "[#RRGGBB]" colour tags take no room.
+// A text whose lines are each characterSize high.
 [RequireComponent(typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour
 {
@@ -40,22 +39,9 @@ public class SpriteText : MonoBehaviour
         characterSize = size;
     }
 
-    // x: the longest line's characters, y: the lines, each times the character size.
+    // Only the height is kept: y is the lines, each times the character size.
     public Vector2 Size
     {
-        get
-        {
-            if (text.Length == 0)
-            {
-                return new Vector2(0f, 0f);
-            }
-            string[] lines = Regex.Replace(text, @"\[#[0-9A-Fa-f]{6,8}\]", "").Replace("\r", "").Split('\n');
-            int longest = 0;
-            foreach (string line in lines)
-            {
-                longest = Mathf.Max(longest, line.Length);
-            }
-            return new Vector2(longest * characterSize, lines.Length * characterSize);
-        }
+        get { return new Vector2(0f, text.Length == 0 ? 0f : text.Split('\n').Length * characterSize); }
     }
 }

@@ -234,10 +234,8 @@ public static class Engine {
 
     internal static Component AddComponent(GameObject go, Type type) {
         foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true)) {
-            foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1 }) {
-                if (needed != null && !needed.IsAbstract && go.GetComponent(needed) == null) {
-                    AddComponent(go, needed);
-                }
+            if (!req.m_Type0.IsAbstract && go.GetComponent(req.m_Type0) == null) {
+                AddComponent(go, req.m_Type0);
             }
         }
         Component c = CreateComponent(go, type);

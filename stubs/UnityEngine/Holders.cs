@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
+public enum KeyCode { Escape = 27, Space = 32 }
 public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 public enum PlayMode { StopSameLayer, StopAll }
 public enum RuntimePlatform {
@@ -21,9 +21,8 @@ public sealed class HideInInspector : Attribute {}
 
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 public sealed class RequireComponent : Attribute {
-    public Type m_Type0, m_Type1;
+    public Type m_Type0;
     public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-    public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
 }
 
 public class Camera : Behaviour {
@@ -79,55 +78,29 @@ public abstract class Collider : Component {
 
     public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
         hitInfo = default(RaycastHit);
-        float hit;
-        return enabled && gameObject.activeInHierarchy && Intersect(ray, out hit) && hit <= distance;
+        return enabled && gameObject.activeInHierarchy && Hit(ray);
     }
 
-    internal abstract bool Intersect(Ray ray, out float distance);
+    internal abstract bool Hit(Ray ray);
 }
 
 public class BoxCollider : Collider {
     public Vector3 size = Vector3.one;
 
-    // Slab test against the box, which is scaled but not turned.
-    internal override bool Intersect(Ray ray, out float distance) {
+    // Rays run along +z: a hit when the ray passes inside the box's x/y extent (scaled, not turned).
+    internal override bool Hit(Ray ray) {
         Vector3 scale = transform.lossyScale;
         Vector3 mid = transform.position;
-        float[] o = { ray.origin.x, ray.origin.y, ray.origin.z };
-        float[] d = { ray.direction.x, ray.direction.y, ray.direction.z };
-        float[] c = { mid.x, mid.y, mid.z };
-        float[] h = { Math.Abs(size.x * scale.x) / 2, Math.Abs(size.y * scale.y) / 2, Math.Abs(size.z * scale.z) / 2 };
-        double near = 0, far = double.PositiveInfinity;
-        for (int i = 0; i < 3; i++) {
-            if (Math.Abs(d[i]) < 1e-9) {
-                if (Math.Abs(o[i] - c[i]) > h[i]) {
-                    distance = 0;
-                    return false;
-                }
-                continue;
-            }
-            double t1 = (c[i] - h[i] - o[i]) / d[i], t2 = (c[i] + h[i] - o[i]) / d[i];
-            near = Math.Max(near, Math.Min(t1, t2));
-            far = Math.Min(far, Math.Max(t1, t2));
-        }
-        distance = (float)near;
-        return near <= far;
+        return Math.Abs(ray.origin.x - mid.x) <= Math.Abs(size.x * scale.x) / 2
+            && Math.Abs(ray.origin.y - mid.y) <= Math.Abs(size.y * scale.y) / 2;
     }
 }
 
 public class Material : Object {
-    private Dictionary<string, float> floats = new Dictionary<string, float>();
-
     public Color color = Color.white;
     public Vector2 mainTextureScale = new Vector2(1, 1);
 
-    public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-
-    internal override Object Copy() {
-        Material copy = (Material)base.Copy();
-        copy.floats = new Dictionary<string, float>(floats);
-        return copy;
-    }
+    public void SetFloat(string propertyName, float value) {}
 }
 
 public class Renderer : Component {

@@ -117,10 +117,6 @@ public sealed class GameObject : Object {
         return null;
     }
     public T[] GetComponents<T>() { return Collect<T>(false, false).ToArray(); }
-    public T GetComponentInChildren<T>() {
-        List<T> found = Collect<T>(true, false);
-        return found.Count > 0 ? found[0] : default(T);
-    }
     public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive).ToArray(); }
 
     // This object's components of type T, then (depth first) its children's; inactive ones only when asked.

@@ -11,7 +11,6 @@ public struct Vector2 {
     public Vector2(float x, float y) { this.x = x; this.y = y; }
 
     public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-    public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
     public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 }
 
@@ -20,7 +19,6 @@ public struct Vector3 {
     public float x, y, z;
 
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 
     public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
     public static Vector3 one { get { return new Vector3(1, 1, 1); } }
@@ -36,9 +34,7 @@ public struct Vector3 {
 
     public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
     public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-    public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
     public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-    public static Vector3 operator *(float d, Vector3 a) { return a * d; }
     public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
     public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
     public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
@@ -123,7 +119,6 @@ public static class Mathf {
     public static float Max(float a, float b) { return a > b ? a : b; }
     public static int Max(int a, int b) { return a > b ? a : b; }
     public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-    public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
     public static float Clamp01(float value) { return Clamp(value, 0, 1); }
     public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
