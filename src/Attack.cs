@@ -426,7 +426,7 @@ public class Attack : MonoBehaviour
     {
       DoDamage(DPS * Time.deltaTime);
     }
-    if (IsBoss)
+    if (IsBoss && CurrentMobHP > 0)
     {
       BossTimeRemaining -= Time.deltaTime;
       KillsNeededUI.gameObject.SetActive(true);

@@ -10,7 +10,7 @@ public class AutoSizer : MonoBehaviour {
 	public float m_MinHeight = 1f;
 	public float m_Padding = 0.2f;
 	
-	void OnEnabled() {
+	void OnEnable() {
 		Resize();
 	}
 	

@@ -139,8 +139,8 @@ public class GameObjectPool
 			if(null != output)
 			{
 				// cleanup
-				output.transform.localScale = newTransform.localScale;
 				output.transform.parent = newTransform.parent;
+				output.transform.localScale = newTransform.localScale;
 				
 				// enable instance
 				output.SetActive(true);

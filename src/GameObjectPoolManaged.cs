@@ -18,6 +18,11 @@ public class GameObjectPoolManaged : MonoBehaviour
  	/// Time of the last OnPoolDestroy. PoolAwake uses it to see how long trails have been hidden.
  	/// </summary>
  	protected float _poolDisableTime = 0f;
+	/// <summary>
+	/// How many times this instance has gone back to its pool, so a delayed destroy can tell that
+	/// the use it was meant for has ended.
+	/// </summary>
+	public int Returns = 0;
 	protected TrailRenderer[] _trails;
 	protected ParticleEmitter[] _emitters;
 	protected Animation[] _animations;
@@ -116,6 +121,7 @@ public class GameObjectPoolManaged : MonoBehaviour
 	
 	void OnPoolDestroy()
 	{
+		++Returns;
 		_poolDisableTime = Time.time;
 		
 		foreach(TrailRenderer trail in _trails)

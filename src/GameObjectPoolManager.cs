@@ -40,9 +40,13 @@ public class GameObjectPoolManager : MonoBehaviour
 	
 	public static void ClearPools()
 	{
+		// Idle instances wait under the holder; they go with the pools that list them.
+		if(null != _instance)
+		{
+			for(int ii = _instance.transform.childCount - 1; ii >= 0; --ii)
+				GameObject.Destroy(_instance.transform.GetChild(ii).gameObject);
+		}
 		_poolsByPrefab.Clear();
-		// Only the dictionaries are emptied. Idle instances under the holder are not destroyed
-		// here.
 		_poolsByInstance.Clear();
 	}
 	
@@ -120,10 +124,13 @@ public class GameObjectPoolManager : MonoBehaviour
 		GameObject instance = (GameObject)prms[0];
 		float delay = (float)prms[1];
 		bool DestroyIfNotFound = (bool)prms[2];
+		GameObjectPoolManaged managed = instance.GetComponent<GameObjectPoolManaged>();
+		int returns = null == managed ? 0 : managed.Returns;
 		yield return new WaitForSeconds(delay);
 		
-		// Skips the destroy if the object has already been destroyed during the wait.
-		if(null != instance)
+		// Skips the destroy if the object has already been destroyed or returned to its pool
+		// during the wait.
+		if(null != instance && (null == managed || managed.Returns == returns))
 		{
 			Destroy(instance, DestroyIfNotFound);
 		}

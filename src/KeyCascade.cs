@@ -47,10 +47,9 @@ public class KeyCascade : MonoBehaviour {
             {
                 if (null == keyListeners.Values[i]) continue; // Should not happen (TM) as they unregister when destroyed?
 
-                // activeSelf reads only the listener's own GameObject flag, so a listener under an
-                // inactive parent is still asked; a skipped listener lets the press fall to the
-                // next lower priority.
-                if (keyListeners.Values[i].gameObject.activeSelf && keyListeners.Values[i].HandleKeyDown())
+                // A listener that is inactive, or under an inactive parent, is skipped and lets the
+                // press fall to the next lower priority.
+                if (keyListeners.Values[i].gameObject.activeInHierarchy && keyListeners.Values[i].HandleKeyDown())
                 {
                     break; // Handling, end the cascade.
                 }

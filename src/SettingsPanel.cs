@@ -34,7 +34,10 @@ public class SettingsPanel : MonoBehaviour
         SetSoundVolume( PlayerStateManager.Current.UserSettings.SoundVolume );
         SetMusicVolume( PlayerStateManager.Current.UserSettings.MusicVolume );
 
-        m_Music.Play();
+        if ( m_Music != null )
+        {
+            m_Music.Play();
+        }
     }
 #endregion
 

@@ -84,7 +84,9 @@ public class Spell : MonoBehaviour {
                 _State.ActiveDurationRemaining = 0f;
                 Uncast();
             }
-		}
+		} else if (_Active) {
+            Uncast(); // its time ran out while the game was away
+        }
     }
 
     void OnPlayerStateChange() {

@@ -88,7 +88,7 @@ public class SpellButton : MonoBehaviour {
     }
 
     void ShowDetails() {
-        if (null == _DetailsPanel) {
+        if (null == _DetailsPanel || null == _Spell) {
             return;
         }
 

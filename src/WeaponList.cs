@@ -227,7 +227,7 @@ public class WeaponList : MonoBehaviour
 		{
 			if( List[i].UI != null && List[i].ID != SpecialClickWeapon )
 			{
-				Destroy(List[i].UI);
+				Destroy(List[i].UI.gameObject);
 				List[i].UI = null;
 			}
 		}

@@ -71,6 +71,12 @@ public class PanelTests {
         Game.Run("click Spell8", "click Spell2");
         Assert.Equal("3 Attack Dmg", Game.Text("ClickDamage"));
         Assert.Equal(0, Game.Player.SpellDoubleActive);
+
+        // Back after its time ran out while the game was paused, the spell has ended.
+        Game.Run("pause");
+        Game.Player.LastSaveTime = DateTime.UtcNow.AddSeconds(-60);
+        Game.Run("resume");
+        Assert.Equal("1 Attack Dmg", Game.Text("ClickDamage"));
     }
 
     // Job 11, each type: the effect of each of the eight spells.

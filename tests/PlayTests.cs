@@ -193,6 +193,8 @@ public class PlayTests {
         Assert.Same(text, Live("DamageText").Single());
         Assert.Equal("3", Game.Text("DamageText"));
         Assert.True(text.transform.position.x < 10);
+        Game.Run("wait 2");
+        Assert.Empty(Live("DamageText"));
 
         GameObject coin = Attack.Instance.SpawnGoldCoin();
         coin.GetComponent<GoldAmount>().SetAmount(3);
@@ -436,6 +438,12 @@ public class PlayTests {
         Game.Run("wait 0.2");
         Assert.False(a.activeSelf);
         Assert.Same(a, GameObjectPoolManager.Instantiate(prefab, Vector3.zero, Quaternion.identity));
+        // A delayed destroy leaves alone an instance returned during the wait and handed out again.
+        GameObjectPoolManager.Destroy(a, 0.5f);
+        GameObjectPoolManager.Destroy(a);
+        Assert.Same(a, GameObjectPoolManager.Instantiate(prefab));
+        Game.Run("wait 0.6");
+        Assert.True(a.activeSelf);
 
         GameObject stranger = new GameObject("Stranger"), kept = new GameObject("Kept");
         GameObjectPoolManager.Destroy(stranger);

@@ -156,6 +156,8 @@ public class ProgressTests {
         Assert.Equal(30, P.CurrentLevel);
         Game.Run("click Yes");
         Assert.Equal(1, P.CurrentLevel);
+        // The old run's weapon rows are gone, not left behind the list.
+        Assert.Equal(WeaponList.Instance.List.Count(w => w.UI != null) - 1, Engine.Objects.Count(g => g.name == "WeaponRow(Clone)"));
         Assert.Equal(new DecimalX(0), P.Gold);
         Assert.Equal(0, P.GetWeaponState(4).Level);
         Assert.Equal(3, P.EpicWarMarks);
@@ -246,6 +248,16 @@ public class ProgressTests {
     [Fact]
     public void ABossMustFallInThirtySecondsAndTwoFailuresShowTheMapHint() {
         Game.Start();
+        // A first kill with two seconds left: the timer stops while the stage transition shows.
+        GoTo(12, 12);
+        P.CurrentLevelKills = 1;
+        Game.Run("wait 28");
+        Kill();
+        Game.Run("wait 3");
+        Assert.DoesNotContain("Time's up!", Game.Show());
+        Game.Run("wait 3");
+        Assert.Equal(13, P.CurrentLevel);
+
         GoTo(12, 12);
         Assert.StartsWith("Verdigrax", Game.Text("DragonName"));
         Assert.Equal("29", Game.Text("KillsNeeded").Substring(0, 2));

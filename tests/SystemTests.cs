@@ -228,7 +228,9 @@ public class SystemTests {
         Assert.Equal(20.5f, backdrop.height, 3);
         Assert.Equal(new Vector3(12.5f, 20.5f, 1f), Obj("Backdrop").GetComponent<BoxCollider>().size);
 
-        // Three one-line texts with 0.2 of padding each.
+        // Enabled with empty texts, the panel takes its minimum height; then three one-line texts
+        // with 0.2 of padding each.
+        Assert.Equal(1f, Obj("DetailsBackground").GetComponent<PackedSprite>().height, 3);
         Game.Run("wait 1", "press Spell1", "wait 0.6");
         Assert.Equal(3.6f, Obj("DetailsBackground").GetComponent<PackedSprite>().height, 3);
         Assert.Equal(-1.2f, Obj("SpellDescription").transform.localPosition.y, 3);
@@ -266,6 +268,14 @@ public class SystemTests {
         Game.Run("key Space");
         Assert.Equal(1, Count("Event with Priority 3 processed."));
         Assert.Equal(2, Count("Event with Priority 1 processed."));
+
+        // So is one whose parent is inactive.
+        GameObject parent = new GameObject("Parent");
+        listener.transform.parent = parent.transform;
+        listener.gameObject.SetActive(true);
+        parent.SetActive(false);
+        Game.Run("key Space");
+        Assert.Equal(2, Count("Event with Priority 3 processed."));
     }
 
     // Job 24: the Weapons hotkey opens and closes the weapons panel.
