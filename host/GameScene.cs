@@ -1,12 +1,12 @@
-// The game scene, built in code by the parts in GameScene.Part1.cs and GameScene.Part2.cs.
+// The game scene, built in code by GameScene.Battlefield.cs and GameScene.Menus.cs.
 public static partial class GameScene {
     public static void Build() {
         global::Build.Clear();
-        Part1();
-        Part2();
-        Part3();
-        Part4();
-        Link1();
-        Link2();
+        Battlefield();
+        HelperAndAchievements();
+        WeaponPanels();
+        Menus();
+        LinkWeaponPanels();
+        LinkMenus();
     }
 }

@@ -4,11 +4,11 @@ using UnityEngine;
 using B = Build;
 using AT = AchievementDef.AchievementType;
 
-// The game scene, part B: the UI helper and achievements, the menu panels, the map and tablet,
+// The game scene's menus: the UI helper and achievements, the menu panels, the map and tablet,
 // the forge, the chronoshift buttons and the banner ad.
 public static partial class GameScene {
-    // Part 2: "UIHelper" (announce texts, the dialog) and "AchievementList".
-    static void Part2() {
+    // "UIHelper" (announce texts, the dialog) and "AchievementList".
+    static void HelperAndAchievements() {
         UIHelper helper = B.Add<UIHelper>("UIHelper");
         helper.m_AnnounceText = TextPrefab("AnnounceText", 3f);
         helper.m_EnterLevelText = TextPrefab("EnterLevelText", 3f);
@@ -73,8 +73,8 @@ public static partial class GameScene {
         return panel;
     }
 
-    // Part 4: the panels, the map, the tablet, the forge, the chronoshift buttons and the ad.
-    static void Part4() {
+    // The panels, the map, the tablet, the forge, the chronoshift buttons and the ad.
+    static void Menus() {
         AchievementsPanel achievements = Panel<AchievementsPanel>("Achievements");
         B.Named["AchievementList"].GetComponent<AchievementList>().m_ScrollList =
             B.Add<UIScrollList>("AchievementScrollList", achievements.gameObject);
@@ -191,8 +191,8 @@ public static partial class GameScene {
         ad.m_IosAdUnitID = "banner";
     }
 
-    // Link 2: the fields of part B's objects that point at part A's objects.
-    static void Link2() {
+    // The fields of the menus' objects that point at the battlefield's objects.
+    static void LinkMenus() {
         B.Named["ResetCooldownsButton"].GetComponent<UIButton>().scriptWithMethodToInvoke =
             B.Named["SpellList"].GetComponent<SpellList>();
         // The chronoshift button opens the weapons panel, where the chronoshift ability is.

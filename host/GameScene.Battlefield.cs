@@ -2,8 +2,8 @@ using UnityEngine;
 using B = Build;
 using T = Weapon.AbilityDescription.Type;
 
-// The game scene, part A: cameras, background, maps, dragons, weapons, spells, the dragon to
-// fight and the swipe trail (Part1); the weapons panel and the weapon popup (Part3).
+// The game scene's battlefield: cameras, background, maps, dragons, weapons, spells, the dragon to
+// fight and the swipe trail; the weapons panel and the weapon popup.
 public static partial class GameScene {
     static readonly string[] DragonNames = {
         "Grubwing", "Mossback", "Thornjaw", "Briarclaw", "Verdigrax",
@@ -25,8 +25,8 @@ public static partial class GameScene {
         "Frenzy", "Fury", "Precision", "Greed", "Midas Touch", "Blood Oath", "Power Strike", "Echo",
     };
 
-    // Part 1: cameras, background, maps, dragons, weapons, spells, the dragon and the swipe trail.
-    static void Part1() {
+    // Cameras, background, maps, dragons, weapons, spells, the dragon and the swipe trail.
+    static void Battlefield() {
         GameObject cameraObject = B.Obj("MainCamera");
         cameraObject.tag = "MainCamera";
         Camera mainCamera = cameraObject.AddComponent<Camera>();
@@ -194,8 +194,8 @@ public static partial class GameScene {
         B.Add<BoxCollider>("SwipeTrail").gameObject.AddComponent<SwipeAttack>();
     }
 
-    // Part 3: the weapons panel with its button, and the weapon popup with the details panel.
-    static void Part3() {
+    // The weapons panel with its button, and the weapon popup with the details panel.
+    static void WeaponPanels() {
         UIPanel panel = B.Add<UIPanel>("WeaponsPanel");
         WeaponPanelDefinition definition = panel.gameObject.AddComponent<WeaponPanelDefinition>();
         definition.m_HotkeyAxisName = "Weapons";
@@ -221,9 +221,9 @@ public static partial class GameScene {
         B.Button("CloseDetails", detailsPanel.gameObject, detailsPanel, "Dismiss");
     }
 
-    // The weapon list's links to the weapons panel and the popup, built in Part 3; the stage list
-    // goes on the map's tablet, so it shows with the map.
-    static void Link1() {
+    // The weapon list's links to the weapons panel and the popup; the stage list goes on the map's
+    // tablet, so it shows with the map.
+    static void LinkWeaponPanels() {
         B.Named["StageList"].transform.parent = B.Named["Tablet"].transform;
         WeaponList weapons = B.Named["WeaponList"].GetComponent<WeaponList>();
         weapons.WeaponScrollList = B.Named["WeaponScrollList"].GetComponent<UIScrollList>();
