@@ -11,23 +11,23 @@ public class AbilityDescriptor : MonoBehaviour
     
     int LocalWeaponID;
     int Ability;
-    Weapon WeaponbyID;
+    Weapon WeaponByID;
     
     public void SetInfo(int WeaponID, int AbilityID)
     {
         LocalWeaponID = WeaponID;
         Ability = AbilityID;
         
-        Messenger<int, Weapon>.BroadcastToAllListeners("GetWeaponByID", ref LocalWeaponID, ref WeaponbyID);   
+        Messenger<int, Weapon>.BroadcastToAllListeners("GetWeaponByID", ref LocalWeaponID, ref WeaponByID);   
     }
     
     public void OnClickAbilityUpgrade()
     {
-        IntXLib.DecimalX thisCost = WeaponbyID.Abilities[Ability].GetCost(WeaponbyID);
+        IntXLib.DecimalX thisCost = WeaponByID.Abilities[Ability].GetCost(WeaponByID);
         PlayerState.WeaponState wstate = PlayerStateManager.Current.GetWeaponState(LocalWeaponID);
-        if(PlayerStateManager.Current.Gold >= thisCost && WeaponbyID.Abilities[Ability].LevelMinimum <= wstate.Level)
+        if(PlayerStateManager.Current.Gold >= thisCost && WeaponByID.Abilities[Ability].LevelMinimum <= wstate.Level)
         {
-            if (WeaponbyID.Abilities[Ability].AbilityType == Weapon.AbilityDescription.Type.ASCEND)
+            if (WeaponByID.Abilities[Ability].AbilityType == Weapon.AbilityDescription.Type.ASCEND)
             {
                 UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.YES_NO, "Are you sure?", "Chronoshifting will reset all of your weapons and progress and unlock any Epic War Marks that you have collected, giving you a +10% damage bonus per Epic War Mark.\n\nChronoshift when your progress has slowed down.", AcceptChronoshift, null);
             }
@@ -47,7 +47,7 @@ public class AbilityDescriptor : MonoBehaviour
 
     public void UnlockAbility()
     {
-        IntXLib.DecimalX thisCost = WeaponbyID.Abilities[Ability].GetCost(WeaponbyID);
+        IntXLib.DecimalX thisCost = WeaponByID.Abilities[Ability].GetCost(WeaponByID);
         PlayerState.WeaponState wstate = PlayerStateManager.Current.GetWeaponState(LocalWeaponID);
        
         IntXLib.DecimalX deductCost = -thisCost;
@@ -60,7 +60,7 @@ public class AbilityDescriptor : MonoBehaviour
         
         Messenger.BroadcastToAllListeners("AbilityPurchased");
         
-        if (WeaponbyID.Abilities[Ability].AbilityType == Weapon.AbilityDescription.Type.UNLOCKSPELL)
+        if (WeaponByID.Abilities[Ability].AbilityType == Weapon.AbilityDescription.Type.UNLOCKSPELL)
         {
             Messenger.BroadcastToAllListeners("SpellUnlocked");
         }

@@ -51,23 +51,23 @@ public class AchievementDef : MonoBehaviour
 
     public string _Value;
 	[NonSerialized]
-	private IntXLib.DecimalX? _realBaseCost;
+	private IntXLib.DecimalX? _realValue;
 	public IntXLib.DecimalX Value
 	{
 	    get
 	    {
-	        if (!_realBaseCost.HasValue)
+	        if (!_realValue.HasValue)
 	        {
 	            try
 	            {
-	                _realBaseCost = new IntXLib.DecimalX(string.IsNullOrEmpty(_Value) ? "0" : _Value);
+	                _realValue = new IntXLib.DecimalX(string.IsNullOrEmpty(_Value) ? "0" : _Value);
 	            }
 	            catch
 	            {
-	                _realBaseCost = (IntXLib.DecimalX)0;
+	                _realValue = (IntXLib.DecimalX)0;
 	            }
 	        }
-	        return _realBaseCost.Value;
+	        return _realValue.Value;
 	    }
 	}
 	public RewardType Reward;

@@ -88,7 +88,7 @@ public class AchievementList : MonoBehaviour
             var achiev = m_Achievements[i];
             if (PlayerStateManager.Current.HasAchievement(achiev.ID)) continue;
 
-            IntXLib.DecimalX? achivQual = null;
+            IntXLib.DecimalX? currentValue = null;
             switch (achiev.Type)
             {
                 case AchievementDef.AchievementType.CLICK:
@@ -102,13 +102,13 @@ public class AchievementList : MonoBehaviour
                         clicks = PlayerStateManager.Current.SessionStats.Clicks;
                     }
                     
-                    achivQual = clicks;
+                    currentValue = clicks;
                     break;
                 case AchievementDef.AchievementType.DPS:
-                    achivQual = Attack.Instance.DPS;
+                    currentValue = Attack.Instance.DPS;
                     break;
                 case AchievementDef.AchievementType.GOLD:
-                    achivQual = PlayerStateManager.Current.Gold;
+                    currentValue = PlayerStateManager.Current.Gold;
                     break;
                 case AchievementDef.AchievementType.GOLD_GAINED:
                     DecimalX goldgained;
@@ -121,7 +121,7 @@ public class AchievementList : MonoBehaviour
                         goldgained = PlayerStateManager.Current.SessionStats.GoldGained;
                     }
                     
-                    achivQual = goldgained;
+                    currentValue = goldgained;
                     break;
                 case AchievementDef.AchievementType.GOLD_SPENT:
                     DecimalX goldspent;
@@ -134,10 +134,10 @@ public class AchievementList : MonoBehaviour
                         goldspent = PlayerStateManager.Current.SessionStats.GoldSpent;
                     }
                     
-                    achivQual = goldspent;
+                    currentValue = goldspent;
                     break;
                 case AchievementDef.AchievementType.LEVEL:
-                    achivQual = PlayerStateManager.Current.AllTimeStats.MaxLevel;
+                    currentValue = PlayerStateManager.Current.AllTimeStats.MaxLevel;
                     break;
                 case AchievementDef.AchievementType.KILL:
                     double kills;
@@ -150,7 +150,7 @@ public class AchievementList : MonoBehaviour
                         kills = PlayerStateManager.Current.SessionStats.Kills;
                     }
                     
-                    achivQual = (DecimalX)kills;
+                    currentValue = (DecimalX)kills;
                     break;
                 case AchievementDef.AchievementType.KILL_BOSS:
                     double bosskills;
@@ -163,7 +163,7 @@ public class AchievementList : MonoBehaviour
                         bosskills = PlayerStateManager.Current.SessionStats.BossKills;
                     }
                     
-                    achivQual = (DecimalX)bosskills;
+                    currentValue = (DecimalX)bosskills;
                     break;
                 case AchievementDef.AchievementType.WEAPON:
                     int weaponsPurchased;
@@ -176,7 +176,7 @@ public class AchievementList : MonoBehaviour
                         weaponsPurchased = PlayerStateManager.Current.SessionStats.WeaponLevelsPurchased;
                     }
                     
-                    achivQual = weaponsPurchased;
+                    currentValue = weaponsPurchased;
                     break;
                 case AchievementDef.AchievementType.UPGRADE:
                     int upgradesPurchased;
@@ -189,7 +189,7 @@ public class AchievementList : MonoBehaviour
                         upgradesPurchased = PlayerStateManager.Current.SessionStats.UpgradesPurchased;
                     }
                     
-                    achivQual = (DecimalX)upgradesPurchased;
+                    currentValue = (DecimalX)upgradesPurchased;
                     break;
                 case AchievementDef.AchievementType.BOSS:
                     break;
@@ -197,11 +197,11 @@ public class AchievementList : MonoBehaviour
                     break;
             }
             
-            if (achivQual != null)
+            if (currentValue != null)
             {
-                if (!achiev.ProgressValue.HasValue || achivQual.Value != achiev.ProgressValue.Value)
+                if (!achiev.ProgressValue.HasValue || currentValue.Value != achiev.ProgressValue.Value)
                 {
-                    achiev.ProgressValue = achivQual;
+                    achiev.ProgressValue = currentValue;
                     UnlockAchievement(achiev);
                 }
             }

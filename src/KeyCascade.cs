@@ -82,13 +82,13 @@ public class KeyCascade : MonoBehaviour {
 
     /* Remove the listener from the hash table management, when a listener is destroyed.
      */
-    public void ForgetListener(KeyCascadeListener listenerToRegister)
+    public void ForgetListener(KeyCascadeListener listenerToForget)
     {
-        if (keyListeners != null && null != listenerToRegister)
+        if (keyListeners != null && null != listenerToForget)
         {
             // Removes by the listener's current cascadePriority, which is the adjusted key from
             // RegisterListener.
-            keyListeners.Remove(listenerToRegister.cascadePriority);
+            keyListeners.Remove(listenerToForget.cascadePriority);
         }
     }
 }

@@ -119,7 +119,7 @@ public class PlayerState
 	[JsonName("S")]
 	public PlayerStats						AllTimeStats;
 	[JsonName("UA")]
-	public List<int>						UnlockedAcievements;
+	public List<int>						UnlockedAchievements;
 	[JsonName( "US" )]
 	public Settings							UserSettings;
 	[JsonName("SCD")]
@@ -154,7 +154,7 @@ public class PlayerState
 		Spells						= new Dictionary<string,SpellState>();
 		SessionStats				= new PlayerStats();
 		AllTimeStats				= new PlayerStats();
-		UnlockedAcievements			= new List<int>();
+		UnlockedAchievements			= new List<int>();
 		UserSettings				= new Settings();
 
 		NewWeapons					= new List<int>();
@@ -321,13 +321,13 @@ public class PlayerState
 	// HasAchievement
 	public bool HasAchievement(int id)
 	{
-		return UnlockedAcievements.Contains(id);
+		return UnlockedAchievements.Contains(id);
 	}
 
 	// UnlockAchievement
 	public void UnlockAchievement(int id)
 	{
-		if ( !HasAchievement( id ) ) UnlockedAcievements.Add( id );
+		if ( !HasAchievement( id ) ) UnlockedAchievements.Add( id );
 	}
 	
 	// AnyNewWeapons

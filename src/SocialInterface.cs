@@ -53,20 +53,20 @@ public class SocialInterface : MonoBehaviour
                } );
     }
 
-    public void ReportAchievementProgress( string acheivementID, double progress )
+    public void ReportAchievementProgress( string achievementID, double progress )
     {
         if ( !m_IsAuthenticated ) return;
 
-        acheivementID = m_IdPrefix + acheivementID;
-        Social.ReportProgress( acheivementID, progress, ( bool success ) =>
+        achievementID = m_IdPrefix + achievementID;
+        Social.ReportProgress( achievementID, progress, ( bool success ) =>
                {
                    if ( success )
                    {
-                       Log( "Achievement progress report to " + acheivementID + " (" + progress + "): success." );
+                       Log( "Achievement progress report to " + achievementID + " (" + progress + "): success." );
                    }
                    else
                    {
-                       Log( "Achievement progress report to " + acheivementID + " (" + progress + "): failed." );
+                       Log( "Achievement progress report to " + achievementID + " (" + progress + "): failed." );
                    }
                } );
     }

@@ -41,7 +41,7 @@ public class SpellButton : MonoBehaviour {
     }
 
     void OnInput(ref POINTER_INFO ptr) {
-        bool aHadDetails = _detailsActive;
+        bool hadDetails = _detailsActive;
 
         if (ptr.evt != POINTER_INFO.INPUT_EVENT.NO_CHANGE && ptr.evt != POINTER_INFO.INPUT_EVENT.RELEASE_OFF && ptr.evt != POINTER_INFO.INPUT_EVENT.DRAG) {
             CancelInvoke("ShowDetails");
@@ -53,7 +53,7 @@ public class SpellButton : MonoBehaviour {
                 Invoke("ShowDetails", 0.5f);
                 break;
             case POINTER_INFO.INPUT_EVENT.RELEASE:
-                if (aHadDetails) {
+                if (hadDetails) {
                 } else {
                     OnPress();
                 }

@@ -95,10 +95,10 @@ public class StageTransitionPanel : PanelUtility {
             m_BossFight.SetActive(m_NextIsBoss);
 
             if (m_NextIsBoss && null != m_BossName) {
-                DragonInfo m_BossInfo = null;
-                MapList.MobType m_BossType = MapList.MobType.MOB;
-                MapList.Instance.onGetMob(ref levelTo, ref m_BossInfo, ref m_BossType);
-                m_BossName.Text = m_BossInfo.Name;
+                DragonInfo bossInfo = null;
+                MapList.MobType bossType = MapList.MobType.MOB;
+                MapList.Instance.onGetMob(ref levelTo, ref bossInfo, ref bossType);
+                m_BossName.Text = bossInfo.Name;
             }
         }
 

@@ -80,15 +80,15 @@ public class TabletDescriptor : MonoBehaviour {
                 TilingObject.renderer.material.mainTextureScale = new Vector2(XTilingOffset[UnlockToStage-1],1);
             }
         }
-        int iCurrentLevel = PlayerStateManager.Current.CurrentLevel%MapList.LevelsPerMap;
+        int iCurrentStage = PlayerStateManager.Current.CurrentLevel%MapList.LevelsPerMap;
 
-        if( 0 == iCurrentLevel ) {
-            iCurrentLevel = MapList.LevelsPerMap;
+        if( 0 == iCurrentStage ) {
+            iCurrentStage = MapList.LevelsPerMap;
         }
 
         if( null != CurrentMapHighlight 
-          && CurrentMapHighlight.Length >= iCurrentLevel ) {
-            CurrentMapHighlight[iCurrentLevel-1].SetActive(true);
+          && CurrentMapHighlight.Length >= iCurrentStage ) {
+            CurrentMapHighlight[iCurrentStage-1].SetActive(true);
         }
 
         if( null != MapList.Current ) {

@@ -116,12 +116,12 @@ public class Weapon : MonoBehaviour
 			break;
 		case AbilityDescription.Type.UNLOCKSPELL:
 			retVal = "Spell: ";
-			int trix = (int)Abilities[AbilityID].Value;
-			Spell GetSpell = null;
-			Messenger<int, Spell>.BroadcastToAllListeners("GetSpell", ref trix, ref GetSpell);
-			if(null != GetSpell)
+			int spellID = (int)Abilities[AbilityID].Value;
+			Spell spell = null;
+			Messenger<int, Spell>.BroadcastToAllListeners("GetSpell", ref spellID, ref spell);
+			if(null != spell)
 			{
-				retVal += GetSpell._Name;
+				retVal += spell._Name;
 			}
 			break;
 		default:

@@ -23,7 +23,7 @@ public class WeaponDescription : MonoBehaviour
 
 	private int WeaponID;
 	
-	private Weapon WeaponbyID;
+	private Weapon WeaponByID;
 	private GameObject WeaponGraphic;
 	
 	private PlayerState.WeaponState State;
@@ -102,20 +102,20 @@ public class WeaponDescription : MonoBehaviour
 	
 	public void UpdateTemplate()
 	{
-		Messenger<int, Weapon>.BroadcastToAllListeners("GetWeaponByID", ref WeaponID, ref WeaponbyID);
+		Messenger<int, Weapon>.BroadcastToAllListeners("GetWeaponByID", ref WeaponID, ref WeaponByID);
 		State = PlayerStateManager.Current.GetWeaponState(WeaponID);
 		NextWeaponLevelCost = GetNextWeaponLevelCostSum(GetNumLevelsToUpgrade());
 		
-		if (null != WeaponName && WeaponName.Text != WeaponbyID.Name)
+		if (null != WeaponName && WeaponName.Text != WeaponByID.Name)
 		{
-			WeaponName.Text = WeaponbyID.Name;
+			WeaponName.Text = WeaponByID.Name;
 		}
 		
 		
 		if (null != CurrentLevel)
 		{
 			var str = string.Empty;
-			if (WeaponbyID.ClickDamage <= 0 && State.Level >= 200)
+			if (WeaponByID.ClickDamage <= 0 && State.Level >= 200)
 			{	
 				var quads = (State.Level - 175) / 25;
 				if (quads > 75)
@@ -145,11 +145,11 @@ public class WeaponDescription : MonoBehaviour
 			}
 		}
 		
-		if (WeaponbyID.ClickDamage > 0)	//Mastery
+		if (WeaponByID.ClickDamage > 0)	//Mastery
 		{
 			if (null != CurrentDPS)
 			{
-				var cdps = WeaponbyID.GetCurrentClickDamage(State.Level).ToShortString() + " Attack";
+				var cdps = WeaponByID.GetCurrentClickDamage(State.Level).ToShortString() + " Attack";
 				if (CurrentDPS.Text != cdps)
 				{
 					CurrentDPS.Text = cdps;
@@ -158,7 +158,7 @@ public class WeaponDescription : MonoBehaviour
 			
 			if (null != UpgradeDPS)
 			{
-				var cdpsup = WeaponbyID.GetCurrentClickDamage(State.Level + GetNumLevelsToUpgrade()).ToShortString() + " Attack";
+				var cdpsup = WeaponByID.GetCurrentClickDamage(State.Level + GetNumLevelsToUpgrade()).ToShortString() + " Attack";
 				if (UpgradeDPS.Text != cdpsup)
 				{
 					UpgradeDPS.Text = cdpsup;
@@ -169,7 +169,7 @@ public class WeaponDescription : MonoBehaviour
 		{
 			if (null != CurrentDPS)
 			{
-				var cdps = WeaponbyID.GetCurrentDPS(State.Level).ToShortString() + " Auto";
+				var cdps = WeaponByID.GetCurrentDPS(State.Level).ToShortString() + " Auto";
 				if (CurrentDPS.Text != cdps)
 				{
 					CurrentDPS.Text = cdps;
@@ -178,7 +178,7 @@ public class WeaponDescription : MonoBehaviour
 			
 			if (null != UpgradeDPS)
 			{
-				var cdpsup = WeaponbyID.GetCurrentDPS(State.Level + GetNumLevelsToUpgrade()).ToShortString() + " Auto";
+				var cdpsup = WeaponByID.GetCurrentDPS(State.Level + GetNumLevelsToUpgrade()).ToShortString() + " Auto";
 				if (UpgradeDPS.Text != cdpsup)
 				{
 					UpgradeDPS.Text = cdpsup;
@@ -196,9 +196,9 @@ public class WeaponDescription : MonoBehaviour
 		}
 		
 		//Weapon graphic
-		if (null != WeaponButton && null == WeaponGraphic && null != WeaponbyID.Graphic)
+		if (null != WeaponButton && null == WeaponGraphic && null != WeaponByID.Graphic)
 		{
-			WeaponGraphic = (GameObject)GameObject.Instantiate(WeaponbyID.Graphic);
+			WeaponGraphic = (GameObject)GameObject.Instantiate(WeaponByID.Graphic);
 			if (null != WeaponGraphic)
 			{
 				WeaponGraphic.gameObject.transform.parent = WeaponButton.gameObject.transform;
@@ -222,16 +222,16 @@ public class WeaponDescription : MonoBehaviour
 		{
 			if (null != Ability[i])
 			{
-				if (i + 1 > WeaponbyID.Abilities.Length)
+				if (i + 1 > WeaponByID.Abilities.Length)
 				{
 					Ability[i].gameObject.SetActive(false);
 					continue;
 				}
 				
 				//Lazily load in the ability graphic
-				if (null != WeaponbyID.Abilities[i].Icon && null == AbilityGraphic[i])
+				if (null != WeaponByID.Abilities[i].Icon && null == AbilityGraphic[i])
 				{
-					AbilityGraphic[i] = (PackedSprite)Instantiate(WeaponbyID.Abilities[i].Icon, Ability[i].gameObject.transform.position, Quaternion.identity);
+					AbilityGraphic[i] = (PackedSprite)Instantiate(WeaponByID.Abilities[i].Icon, Ability[i].gameObject.transform.position, Quaternion.identity);
 					if (null != AbilityGraphic[i])
 					{
 						AbilityGraphic[i].gameObject.transform.parent = Ability[i].gameObject.transform;
@@ -247,11 +247,11 @@ public class WeaponDescription : MonoBehaviour
 					if (null != ad.LevelLock)
 					{
 						//If weapon level < minimum level, show LevelLock icon
-						if (State.Level < WeaponbyID.Abilities[i].LevelMinimum)
+						if (State.Level < WeaponByID.Abilities[i].LevelMinimum)
 						{
 							//Show the lock icon
 							ad.LevelLock.gameObject.SetActive(true);
-							ad.LevelLock.Text = WeaponbyID.Abilities[i].LevelMinimum.ToString();
+							ad.LevelLock.Text = WeaponByID.Abilities[i].LevelMinimum.ToString();
 						}
 						else
 						{
@@ -263,8 +263,8 @@ public class WeaponDescription : MonoBehaviour
 					//Update the affect text
 					if (null != ad.Affect && null != ad.Cost)
 					{
-						ad.Affect.Text = WeaponbyID.GetAffectText(i);
-						var abilityCost = WeaponbyID.Abilities[i].GetCost(WeaponbyID);
+						ad.Affect.Text = WeaponByID.GetAffectText(i);
+						var abilityCost = WeaponByID.Abilities[i].GetCost(WeaponByID);
 						ad.Cost.Text = abilityCost.ToShortString();
 					}
 				}
@@ -288,7 +288,7 @@ public class WeaponDescription : MonoBehaviour
 					//Show
 					Ability[i].gameObject.SetActive(true);
 					
-					if (WeaponbyID.Abilities[i].AbilityType == Weapon.AbilityDescription.Type.ASCEND)
+					if (WeaponByID.Abilities[i].AbilityType == Weapon.AbilityDescription.Type.ASCEND)
 					{
 						if (false == PlayerStateManager.Current.ChronoshiftUnlocked)
 						{
@@ -308,7 +308,7 @@ public class WeaponDescription : MonoBehaviour
 			
 		//Mastery
 		var masteryLevel = -1;
-		if (WeaponbyID.ClickDamage <= 0 && State.Level >= 200)
+		if (WeaponByID.ClickDamage <= 0 && State.Level >= 200)
 		{	
 			var quads = (State.Level - 175) / 25;
 			if (quads > 75)
@@ -368,7 +368,7 @@ public class WeaponDescription : MonoBehaviour
 		var greatestAbilityUnlocked = -1;
 		for (var i = 0; i < Ability.Length; i++)
 		{
-			if (null == Ability[i] || i + 1 > WeaponbyID.Abilities.Length)
+			if (null == Ability[i] || i + 1 > WeaponByID.Abilities.Length)
 			{
 				continue;
 			}
@@ -401,7 +401,7 @@ public class WeaponDescription : MonoBehaviour
 			if (null != Ability[i])
 			{
 				//Hide non-null overlays if we have more ability buttons than we have abilities
-				if (i + 1 > WeaponbyID.Abilities.Length)
+				if (i + 1 > WeaponByID.Abilities.Length)
 				{
 					Ability[i].gameObject.SetActive(false);
 					continue;
@@ -417,7 +417,7 @@ public class WeaponDescription : MonoBehaviour
 				if (null != ad && null != ad.DisabledOverlay)
 				{
 					if (abilityState.Unlocked == 1// Case: Owned
-						|| State.Level >= WeaponbyID.Abilities[i].LevelMinimum && WeaponbyID.Abilities[i].GetCost(WeaponbyID) <= PlayerStateManager.Current.Gold)	//Or is not owned, but meets level and money requirements
+						|| State.Level >= WeaponByID.Abilities[i].LevelMinimum && WeaponByID.Abilities[i].GetCost(WeaponByID) <= PlayerStateManager.Current.Gold)	//Or is not owned, but meets level and money requirements
 					{
 						//Hide disabled overlay
 						ad.DisabledOverlay.gameObject.SetActive(false);
@@ -487,24 +487,24 @@ public class WeaponDescription : MonoBehaviour
 			{
 				Messenger<int>.BroadcastToAllListeners("WeaponUnlock", ref State.ID);
 			}
-			if (WeaponbyID.ClickDamage <= 0 && State.Level >= 200)
+			if (WeaponByID.ClickDamage <= 0 && State.Level >= 200)
 			{	
 				var quads = (State.Level - 175) / 25;
 				if (quads == 1)
 				{
-					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#CD7F32]Bronze Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponbyID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
+					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#CD7F32]Bronze Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponByID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
 				}
 				else if (quads - 25 == 1)
 				{
-					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#AAB4BE]Silver Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponbyID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
+					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#AAB4BE]Silver Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponByID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
 				}
 				else if (quads - 50 == 1)
 				{
-					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#FFE300]Gold Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponbyID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
+					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#FFE300]Gold Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponByID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
 				}
 				else if (quads - 75 == 1)
 				{
-					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#D7FFFF]Platinum Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponbyID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
+					UIHelper.Instance.DisplayDialog(YesNoDialog.DialogType.CONTINUE, string.Empty, "Congratulations!  You've just unlocked [#D7FFFF]Platinum Mastery Levels[#FFFFFF] for [#11FF11]" + WeaponByID.Name + "[#FFFFFF]!  Levels will be more expensive but much stronger!");
 				}
 			}
 		}
@@ -514,7 +514,7 @@ public class WeaponDescription : MonoBehaviour
 	{
 		var retVal = 1;
 		//25 - State.Level % 25 is the number of levels until the next 25
-		if (WeaponbyID.ClickDamage <= 0 && State.Level >= 200)
+		if (WeaponByID.ClickDamage <= 0 && State.Level >= 200)
 		{	
 			retVal = 25 - State.Level % 25;
 		}
@@ -524,7 +524,7 @@ public class WeaponDescription : MonoBehaviour
 	public DecimalX GetNextWeaponLevelCostSum(int numLevels = 1)
 	{
 		DecimalX retVal;
-		if (WeaponbyID.ClickDamage > 0)	//Mastery weapon
+		if (WeaponByID.ClickDamage > 0)	//Mastery weapon
 		{
 			retVal = Formulas.GetNextClickMasterLevelCost(State.Level);
 			for (var i = 1; i < numLevels; i++)
@@ -534,10 +534,10 @@ public class WeaponDescription : MonoBehaviour
 		}
 		else
 		{
-			retVal = Formulas.GetNextWeaponLevelCost(WeaponbyID.BaseCost, State.Level);
+			retVal = Formulas.GetNextWeaponLevelCost(WeaponByID.BaseCost, State.Level);
 			for (var i = 1; i < numLevels; i++)
 			{
-				retVal += Formulas.GetNextWeaponLevelCost(WeaponbyID.BaseCost, State.Level + i);
+				retVal += Formulas.GetNextWeaponLevelCost(WeaponByID.BaseCost, State.Level + i);
 			}
 		}
 		return retVal;

@@ -14,7 +14,7 @@ public class WorldDescriptor : MonoBehaviour
 	public UIPanel ButtonPanel;
 	public UIPanel TabletPanel;
 	
-	private bool MapExpaned;
+	private bool MapExpanded;
     
     public void OnEnable()
 	{
@@ -69,11 +69,11 @@ public class WorldDescriptor : MonoBehaviour
     // Can we go left? Is it a miniboss or a boss?
     public void OnStageChange(ref int Stage)
     {
-        int CurMaxLevel = PlayerStateManager.Current.CurrentLevel;
+        int CurLevel = PlayerStateManager.Current.CurrentLevel;
         int MaxLevel = PlayerStateManager.Current.SessionStats.MaxLevel;
 		
-        bool CanGoLeft = CurMaxLevel > MapList.LevelsPerMap;
-        bool CanGoRight = Mathf.Ceil(MaxLevel / (float)MapList.LevelsPerMap) > Mathf.Ceil(CurMaxLevel / (float)MapList.LevelsPerMap);
+        bool CanGoLeft = CurLevel > MapList.LevelsPerMap;
+        bool CanGoRight = Mathf.Ceil(MaxLevel / (float)MapList.LevelsPerMap) > Mathf.Ceil(CurLevel / (float)MapList.LevelsPerMap);
 
 		
 		// Enable/Disable goLeft
@@ -101,18 +101,18 @@ public class WorldDescriptor : MonoBehaviour
 		if(null != MinibossForward1)
 		{
 			bool isMiniboss = MaxLevel == miniboss1;
-			MinibossForward1.SetActive(isMiniboss && !CanGoRight && CurMaxLevel < MaxLevel);
+			MinibossForward1.SetActive(isMiniboss && !CanGoRight && CurLevel < MaxLevel);
 		}
 		if(null != MinibossForward2)
 		{
 			bool isMiniboss = MaxLevel == miniboss2;
-			MinibossForward2.SetActive(isMiniboss && !CanGoRight && CurMaxLevel < MaxLevel);
+			MinibossForward2.SetActive(isMiniboss && !CanGoRight && CurLevel < MaxLevel);
 		}
 		// handle just one boss
 		if(null != BossForward)
 		{
 			bool isBoss = MaxLevel == boss;
-			BossForward.SetActive(isBoss && !CanGoRight && CurMaxLevel < MaxLevel);
+			BossForward.SetActive(isBoss && !CanGoRight && CurLevel < MaxLevel);
 		}
 
     }
@@ -121,17 +121,17 @@ public class WorldDescriptor : MonoBehaviour
 	{
 		if( null != ButtonPanel && null != TabletPanel )
 		{
-			if(MapExpaned == false)
+			if(MapExpanded == false)
 			{
 				ButtonPanel.BringIn();
 				TabletPanel.BringIn();
-				MapExpaned = true;
+				MapExpanded = true;
 			}
 			else
 			{
 				ButtonPanel.Dismiss();
 				TabletPanel.Dismiss();
-				MapExpaned = false;
+				MapExpanded = false;
 			}
 		}
 	}

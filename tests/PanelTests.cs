@@ -198,12 +198,12 @@ public class PanelTests {
         Game.Player.AllTimeStats.Clicks = 50;
         Game.Player.AllTimeStats.Kills = 5;
         Game.Run("wait 5.5");
-        Assert.Equal(new[] { 1 }, Game.Player.UnlockedAcievements);
+        Assert.Equal(new[] { 1 }, Game.Player.UnlockedAchievements);
         Assert.Contains("Achievement: / Hunter / (+5% Crit Chance)", Game.Text("AnnounceText"));
         Assert.Equal(0.05f, AchievementModifiers.CritChance, 4);
         Game.Player.AllTimeStats.Kills = 0;
         Game.Run("wait 5");
-        Assert.Equal(new[] { 1 }, Game.Player.UnlockedAcievements);
+        Assert.Equal(new[] { 1 }, Game.Player.UnlockedAchievements);
         Assert.Single(Game.Log.ToString().Split('\n'), l => l.StartsWith("Achievement progress report to 1 "));
     }
 

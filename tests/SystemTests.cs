@@ -84,7 +84,7 @@ public class SystemTests {
         Messenger<int, bool>.BroadcastToAllListeners("PreSetMap", ref level, ref transition);
         Game.Run("wait 6");
         Assert.Equal(1, Game.Player.GetWeaponState(1).Level);
-        Assert.Contains(0, Game.Player.UnlockedAcievements);
+        Assert.Contains(0, Game.Player.UnlockedAchievements);
         string screen = Game.Show();
         string gold = Game.Player.Gold.ToString();
         Game.Run("quit");
@@ -93,7 +93,7 @@ public class SystemTests {
         Assert.Equal(2, Game.Player.CurrentLevel);
         Assert.Equal(gold, Game.Player.Gold.ToString());
         Assert.Equal(1, Game.Player.GetWeaponState(1).Level);
-        Assert.Contains(0, Game.Player.UnlockedAcievements);
+        Assert.Contains(0, Game.Player.UnlockedAchievements);
         Assert.Equal(0f, Game.Player.UserSettings.SoundVolume);
         Game.Run("wait 1");
         Assert.EndsWith(", Lvl 2", Game.Text("DragonName"));
