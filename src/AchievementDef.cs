@@ -64,7 +64,7 @@ public class AchievementDef : MonoBehaviour
 	            }
 	            catch
 	            {
-	                _realValue = (IntXLib.DecimalX)0;
+	                _realValue = 0;
 	            }
 	        }
 	        return _realValue.Value;

@@ -150,7 +150,7 @@ public class AchievementList : MonoBehaviour
                         kills = PlayerStateManager.Current.SessionStats.Kills;
                     }
                     
-                    currentValue = (DecimalX)kills;
+                    currentValue = kills;
                     break;
                 case AchievementDef.AchievementType.KILL_BOSS:
                     double bosskills;
@@ -163,7 +163,7 @@ public class AchievementList : MonoBehaviour
                         bosskills = PlayerStateManager.Current.SessionStats.BossKills;
                     }
                     
-                    currentValue = (DecimalX)bosskills;
+                    currentValue = bosskills;
                     break;
                 case AchievementDef.AchievementType.WEAPON:
                     int weaponsPurchased;
@@ -189,7 +189,7 @@ public class AchievementList : MonoBehaviour
                         upgradesPurchased = PlayerStateManager.Current.SessionStats.UpgradesPurchased;
                     }
                     
-                    currentValue = (DecimalX)upgradesPurchased;
+                    currentValue = upgradesPurchased;
                     break;
                 case AchievementDef.AchievementType.BOSS:
                     break;

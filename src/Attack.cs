@@ -49,7 +49,7 @@ public class Attack : MonoBehaviour
   private DecimalX CurrentMobHP; //Stores Mob HP
   private DecimalX MaxMobHP; //Cache of the current Mob's max hp for health bar display
   private MapList.MobType CurrentMobType; //Stores the type of the last MOB spawned
-  private float BossTimeRemaining = 30.0f; //Time left to beat boss
+  private float BossTimeRemaining = Formulas.GetMaxBossTimer(); //Time left to beat boss
   private UIPanel WorldNamePanel = null;
   private int BossFailCounter = 0;
   private bool MapTutorialActive = false;
@@ -325,7 +325,7 @@ public class Attack : MonoBehaviour
 
 
       //Spawn the death fx, if we have one
-      if ((bool)BaseMob.DeathFX)
+      if (BaseMob.DeathFX)
       {
         GameObject instance = (GameObject)Instantiate(BaseMob.DeathFX);
         Destroy(instance, BaseMob.DestroyTime);
@@ -489,7 +489,7 @@ public class Attack : MonoBehaviour
     PlayerStateManager.Current.UnlockDragon(BaseMob.ID);
     if (IsBoss)
     {
-      BossTimeRemaining = 30;
+      BossTimeRemaining = Formulas.GetMaxBossTimer();
     }
     UpdateKillsNeededText();
     Invoke("FinishSpawn", Formulas.GetMonsterRespawnDelay());
@@ -562,8 +562,7 @@ public class Attack : MonoBehaviour
 
     if (MobHitPointsBar != null)
     {
-      DecimalX Percent = CurrentMobHP / MaxMobHP;
-      float ScaleValue = (float)Percent;
+      float ScaleValue = (float)(CurrentMobHP / MaxMobHP);
       MobHitPointsBar.Value = ScaleValue;
       MobHitPointsBar.Color = new Color(Mathf.Lerp(1.0f, 0.0f, (ScaleValue - 0.5f) * 2.0f), Mathf.Lerp(0.0f, 1.0f, ScaleValue * 2.0f), 0);
     }

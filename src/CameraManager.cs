@@ -263,8 +263,7 @@ public class CameraManager : MonoBehaviour
 	
 	private void UpdateCameraPositionFromAnimation(UnityEngine.Transform animTransform)
 	{
-        Vector3 pos = animTransform.position;
-        transform.position = m_ShakePosition = pos;
+        transform.position = m_ShakePosition = animTransform.position;
 		transform.rotation = m_ShakeRotation = animTransform.rotation;
     }
 	

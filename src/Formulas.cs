@@ -94,7 +94,7 @@ public class Formulas
 
     public static DecimalX GetMonsterGold(DecimalX monsterHealth, float goldMultiplier = 1.0f)
     {
-        return DecimalX.Ceiling(monsterHealth * (DecimalX)c_MonsterGoldScalar * (DecimalX)(double)goldMultiplier);
+        return DecimalX.Ceiling(monsterHealth * (DecimalX)c_MonsterGoldScalar * (DecimalX)goldMultiplier);
     }
 
     public static float GetTreasureChestChance(int level, bool isBoss, float spawnModifier = 1.0f)

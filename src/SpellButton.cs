@@ -150,8 +150,7 @@ public class SpellButton : MonoBehaviour {
         }
 
         if (null != _CooldownText) {
-            var cd = _Spell.GetCooldown();
-            var cooldown = Mathf.CeilToInt(cd);
+            var cooldown = Mathf.CeilToInt(_Spell.GetCooldown());
             string cooldownText = string.Empty;
             if (cooldown > 0) {
                 if (cooldown >= 3600) {
