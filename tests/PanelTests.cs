@@ -4,7 +4,7 @@ using IntXLib;
 using UnityEngine;
 using Xunit;
 
-// Spells, achievements, stats, beastiary, settings and dialogs (jobs 11, 14, 15, 16, 17, 27), and
+// Spells, achievements, stats, beastiary, settings and dialogs, and
 // the rules of achievement progress, spell cooldowns and the double effect.
 public class PanelTests {
     static readonly int[] AllSpells = { 0, 1, 2, 3, 4, 5, 6, 7 };
@@ -45,7 +45,7 @@ public class PanelTests {
         return Game.Player.GetSpellState(spell).CooldownRemaining;
     }
 
-    // Job 11: a long press shows the details and casts nothing; a tap casts; the effect lasts 30 s and
+    // A long press shows the details and casts nothing; a tap casts; the effect lasts 30 s and
     // the cooldown runs on; the double effect doubles the next spell.
     [Fact]
     public void SpellsCastWithCooldownsDurationsAndDetails() {
@@ -79,7 +79,7 @@ public class PanelTests {
         Assert.Equal("1 Attack Dmg", Game.Text("ClickDamage"));
     }
 
-    // Job 11, each type: the effect of each of the eight spells.
+    // The effect of each of the eight spells.
     [Theory]
     [InlineData(Spell.Type.AUTOCLICK)]
     [InlineData(Spell.Type.DMGALL)]
@@ -154,7 +154,7 @@ public class PanelTests {
         Assert.Equal("5 Attack Dmg", Game.Text("ClickDamage"));
     }
 
-    // Job 14: achievements are checked every 5 s; unlocking one announces it and applies its
+    // Achievements are checked every 5 s; unlocking one announces it and applies its
     // reward; the panel lists them with their progress; progress goes to the social service.
     [Fact]
     public void AchievementsUnlockAnnounceAndListProgress() {
@@ -207,7 +207,7 @@ public class PanelTests {
         Assert.Single(Game.Log.ToString().Split('\n'), l => l.StartsWith("Achievement progress report to 1 "));
     }
 
-    // Job 15: the stats panel shows the twelve figures and refreshes them every second while open.
+    // The stats panel shows the twelve figures and refreshes them every second while open.
     [Fact]
     public void StatsShowTwelveFiguresRefreshedEverySecond() {
         Game.Start();
@@ -225,7 +225,7 @@ public class PanelTests {
         Assert.Equal("1", values[5]);
     }
 
-    // Job 16: the beastiary lists the dragons met with the date; the lore page shows one.
+    // The beastiary lists the dragons met with the date; the lore page shows one.
     [Fact]
     public void BeastiaryListsDragonsMetAndShowsLore() {
         Game.Start();
@@ -250,7 +250,7 @@ public class PanelTests {
         Assert.Equal(new[] { name, "Verdigrax" }, Texts("BeastName"));
     }
 
-    // Job 17: the sound and music toggles, kept in the save; export and import; the cheats; the
+    // The sound and music toggles, kept in the save; export and import; the cheats; the
     // leaderboard; reset after a confirmation keeps the settings.
     [Fact]
     public void SettingsTogglesSaveCheatsLeaderboardAndReset() {
@@ -280,7 +280,7 @@ public class PanelTests {
         Assert.Equal(1, AudioListener.volume);
     }
 
-    // Job 27: yes, no, continue and close call back as asked; the dialog grows with its message.
+    // Yes, no, continue and close call back as asked; the dialog grows with its message.
     [Fact]
     public void DialogsCallBackAndGrowWithTheirMessage() {
         Game.Start();

@@ -4,7 +4,7 @@ using IntXLib;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 5 and 23 of DESIGN §6 (start, tapping, gold, auto damage, weapon levels, pooling), then
+// Start, tapping, gold, auto damage, weapon levels and pooling, then
 // the rules they rest on: Formulas, PlayerState, weapon cost sums and mastery steps, the object pool.
 public class PlayTests {
     static void AddGold(DecimalX amount) {
@@ -33,7 +33,7 @@ public class PlayTests {
         return Engine.Objects.Where(go => go.name == name + "(Clone)" && GameHost.Visible(go)).ToArray();
     }
 
-    // ---- Jobs ----
+    // ---- Play ----
 
     [Fact]
     public void ANewGameOpensOnTheFirstDragon() {

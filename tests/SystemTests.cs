@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Saving, offline gold, analytics, social, the ad, screen effects, keys, platform and lifetime,
-// swipe and the DecimalX check (DESIGN §6, jobs 18 to 28), and the messenger, saving and key
+// swipe and the DecimalX check, and the messenger, saving and key
 // cascade rules they rest on.
 public class SystemTests {
     static GameObject Obj(string name) {
@@ -23,7 +23,7 @@ public class SystemTests {
         Game.Start("Startup", Game.Dir);
     }
 
-    // Job 18: autosave every 30 s, encrypted while m_EncryptSaveData is set.
+    // Autosave every 30 s, encrypted while m_EncryptSaveData is set.
     [Fact]
     public void AutosavesEvery30SecondsToAnEncryptedFile() {
         Game.Start();
@@ -41,7 +41,7 @@ public class SystemTests {
         Assert.Equal(2, Count("Saving player state..."));
     }
 
-    // Job 18: pausing and quitting save; a plain save while encryption is off.
+    // Pausing and quitting save; a plain save while encryption is off.
     [Fact]
     public void PauseAndQuitSave() {
         Game.Start();
@@ -54,7 +54,7 @@ public class SystemTests {
         Assert.Contains("\"CLK\":7", File.ReadAllText(Game.SavePath));
     }
 
-    // Job 18: back after an hour, the weapons' gold is paid and welcomed; after 2 s, nothing.
+    // Back after an hour, the weapons' gold is paid and welcomed; after 2 s, nothing.
     [Theory]
     [InlineData(3600, true)]
     [InlineData(2, false)]
@@ -71,7 +71,7 @@ public class SystemTests {
         }
     }
 
-    // Jobs 1 and 18, load at start: a game played, quit and started again is where it was left.
+    // Load at start: a game played, quit and started again is where it was left.
     [Fact]
     public void AGameQuitAndStartedAgainIsWhereItWasLeft() {
         Game.Start();
@@ -137,7 +137,7 @@ public class SystemTests {
         Assert.False(StorageManager.Exists("state.txt", null, true));
     }
 
-    // Job 19: session starts on start and resume; weapon unlock, chronoshift and reset events.
+    // Session starts on start and resume; weapon unlock, chronoshift and reset events.
     [Fact]
     public void AnalyticsTagsSessionsAndEvents() {
         Game.Start();
@@ -164,7 +164,7 @@ public class SystemTests {
         Assert.Equal(1, Count("Analytics tagEvent: Reset"));
     }
 
-    // Job 20: sign-in, the highest level's score, achievement progress.
+    // Sign-in, the highest level's score, achievement progress.
     [Fact]
     public void SocialSignsInAndReportsScoreAndProgress() {
         Game.Start();
@@ -174,7 +174,7 @@ public class SystemTests {
         Assert.True(Count("Achievement progress report to 0 (100): success.") > 0);
     }
 
-    // Job 21: the banner loads and the listed buttons move down by its 50 pixels.
+    // The banner loads and the listed buttons move down by its 50 pixels.
     [Fact]
     public void BannerAdMovesTheListedObjects() {
         Game.Start();
@@ -187,7 +187,7 @@ public class SystemTests {
         Assert.Equal(0f, Obj("SoundButton").transform.position.y);
     }
 
-    // Job 22: camera and background shakes come back to rest.
+    // Camera and background shakes come back to rest.
     [Fact]
     public void ShakesMoveTheCameraAndTheBackground() {
         Game.Start();
@@ -210,7 +210,7 @@ public class SystemTests {
         Assert.Equal(background, Obj("Background").transform.position);
     }
 
-    // Job 22: the start animation, bloom by core count, the fitted backdrop, the sized details panel.
+    // The start animation, bloom by core count, the fitted backdrop, the sized details panel.
     [Fact]
     public void CameraBloomBackdropAndDetailsPanelAreSetUp() {
         Game.Start();
@@ -237,7 +237,7 @@ public class SystemTests {
         Assert.Equal(-2.4f, Obj("SpellCooldown").transform.localPosition.y, 3);
     }
 
-    // Job 24: Space reaches priority 3, which passes it on, then 2, which keeps it from 1.
+    // Space reaches priority 3, which passes it on, then 2, which keeps it from 1.
     [Fact]
     public void KeyGoesToTheHighestListenerAndOnThroughPassThrough() {
         Game.Start("KeyCascadeDemo");
@@ -278,7 +278,7 @@ public class SystemTests {
         Assert.Equal(2, Count("Event with Priority 3 processed."));
     }
 
-    // Job 24: the Weapons hotkey opens and closes the weapons panel.
+    // The Weapons hotkey opens and closes the weapons panel.
     [Fact]
     public void PanelHotkeyTogglesThePanel() {
         Game.Start();
@@ -289,7 +289,7 @@ public class SystemTests {
         Assert.Null(Game.Text("WeaponName"));
     }
 
-    // Job 25: the cheats are removed on Android and kept on this standalone player.
+    // The cheats are removed on Android and kept on this standalone player.
     [Theory]
     [InlineData(PlatformExtraInfo.Platform.Android, false)]
     [InlineData(null, true)]
@@ -304,7 +304,7 @@ public class SystemTests {
         Assert.Equal(kept ? "" : "no CheatGoldButton", Game.Run("click SettingsButton", "click CheatGoldButton"));
     }
 
-    // Job 25: the managers live on into the game scene and are not doubled by a new Startup; the version label.
+    // The managers live on into the game scene and are not doubled by a new Startup; the version label.
     [Fact]
     public void SingletonsSurviveSceneChangesAndTheVersionShows() {
         Game.Start();
@@ -320,7 +320,7 @@ public class SystemTests {
         Assert.Same(managers, Obj("Managers"));
     }
 
-    // Job 26: the swipe trail entering and leaving the dragon attacks twice.
+    // The swipe trail entering and leaving the dragon attacks twice.
     [Fact]
     public void SwipeAttacksOnEnterAndExit() {
         Game.Start();
@@ -331,7 +331,7 @@ public class SystemTests {
         Assert.Equal(0, Game.Player.SessionStats.Clicks);
     }
 
-    // Job 28: the round-trip check logs the JSON it wrote and the value it read.
+    // The round-trip check logs the JSON it wrote and the value it read.
     [Fact]
     public void DecimalXRoundTripIsLogged() {
         Game.Start();
